@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class DontDestroyScript : MonoBehaviour {
+	void Awake () 
+	{
+		DontDestroyOnLoad (gameObject);
+	}
+}

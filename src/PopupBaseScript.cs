@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class PopupBaseScript : MonoBehaviour
+{
+    protected float mPopupStartTime;
+}
