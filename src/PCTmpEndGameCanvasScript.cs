@@ -56,7 +56,7 @@ public class PCTmpEndGameCanvasScript : PopupBaseScript {
 		yield return new WaitForSeconds (5f);
 
 		//start outro music
-		Singleton<AudioManager>.Instance.PlayBackgroundMusicScreen(AudioManager.ChapterBKMusic.Outro , 1f , false);
+		Singleton<AudioManager>.Instance.PlayBackgroundMusicScreen(-1, 1f, false);
 
 		firstImage.color = new Color (1, 1, 1, 0);
 		firstImage.enabled = true;

@@ -3,6 +3,7 @@ using UnityEngine.UI;
 using System;
 using GAF.Core;
 using GAF.UI;
+using GAFInternal.Core;
 
 
 public class Screen2Manager : ScreenBaseScript

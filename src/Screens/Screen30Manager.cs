@@ -3,6 +3,7 @@ using UnityEngine.UI;
 using System.Collections;
 using GAF.Core;
 using GAF.UI;
+using GAFInternal.Core;
 
 
 public class Screen30Manager : ScreenBaseScript
@@ -310,7 +311,7 @@ public class Screen30Manager : ScreenBaseScript
             lRes = HintsManager.SCREEN_28_OWL_ON_SWING;
         }
         else if ((Singleton<GameManager>.Instance.screen28State.owlOnSwing) &&
-                 (Singleton<GameManager>.Instance.screen27State.owlState == GameManager.Screen27State.OwlStateEnum.InTheWindow))
+                 (Singleton<GameManager>.Instance.screen27State.owlState == GameManager.Screen27State.OwlStateEnum.Regular))
         {
             lRes = HintsManager.SCREEN_28_OWL_ON_GROUND1;
         }

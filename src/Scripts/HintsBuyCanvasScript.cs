@@ -51,7 +51,7 @@ public class HintsBuyCanvasScript : PopupBaseScript {
         mHintsActionFailed = GameObject.Find("HitsActionFailed");
         mHintActionFailMessage = mHintsActionFailed.GetComponentInChildren<Text>();
 
-        if (mHintType == PauseMenuScript.HintTypeEnum.b)
+        if (mHintType == PauseMenuScript.HintTypeEnum.Binocular)
         {
             GeneralUtilsScript.ReplaceLocalizedText("HitsBuyStep1HelpText", LangScript.getString("PAUSE_MENU__BUY_B_HINT_EXPLAIN"));
             GameObject.Find("HintsBuyHelpPicImage").SetActive(false);

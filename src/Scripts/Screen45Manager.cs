@@ -692,7 +692,7 @@ public class Screen45Manager : ScreenBaseScript
             mBackground.transform.localPosition = new Vector2(5.72f, mBackground.transform.localPosition.y);
             SetState(SCREEN_STATE.EnterWithInflatedBird);
         }
-        else if (Singleton<GameManager>.Instance.screen45State.enterFrom == GameManager.Screen45State.EnterFromEnum.Left)
+        else if (Singleton<GameManager>.Instance.screen45State.enterFrom == GameManager.Screen45State.EnterFromEnum.Right)
         {
             mBackground.transform.localPosition = new Vector2(0f, mBackground.transform.localPosition.y);
             SetState(SCREEN_STATE.Enter);

@@ -980,6 +980,7 @@ public class GameManager : Singleton<GameManager>
 		screen38State.Clear();
 		screen39State.Clear();
 		screen40State.Clear();
+		screen41State.Clear();
 		screen43State.Clear();
 		screen44State.Clear();
 		screen45State.Clear();

@@ -280,7 +280,7 @@ public class Screen35Manager : ScreenBaseScript
         }
 
         if (Singleton<GameManager>.Instance.screen35State.enterFrom == GameManager.Screen35State.EnterFromEnum.Bottom ||
-            Singleton<GameManager>.Instance.screen35State.enterFrom == GameManager.Screen35State.EnterFromEnum.Default)
+            Singleton<GameManager>.Instance.screen35State.enterFrom == GameManager.Screen35State.EnterFromEnum.Top)
         {
             Singleton<AudioManager>.Instance.PlayBackgroundMusicScreen(-1, 1f, true);
         }
@@ -380,7 +380,7 @@ public class Screen35Manager : ScreenBaseScript
             {
                 case SCREEN_STATE.OpenAnimation:
                     ShowONGoingAnimation();
-                    if (Singleton<GameManager>.Instance.screen35State.enterFrom == GameManager.Screen35State.EnterFromEnum.Default)
+                    if (Singleton<GameManager>.Instance.screen35State.enterFrom == GameManager.Screen35State.EnterFromEnum.Top)
                     {
                         mHeroGAFMovieClip.settings.wrapMode = GAFInternal.Core.GAFWrapMode.Once;
                         mHeroGAFMovieClip.setSequence("open", true);

@@ -1058,7 +1058,7 @@ public class Screen36Manager : ScreenBaseScript
 		Singleton<AudioManager>.Instance.BackgroundMusicVolumeChange(1f, 4f);
 		
 		mStatePhoneOnScreen = false;
-		if (phoneMessageData.messageType == PhoneGameScript.PhoneMessageTypeEnum.SharkKaKa)
+		if (phoneMessageData.messageType == PhoneGameScript.PhoneMessageTypeEnum.Custom)
 		{
 			mCrabGAFMovieClip.settings.wrapMode = GAFWrapMode.Once;
 			mCrabGAFMovieClip.setSequence(Singleton<GameManager>.Instance.screen36State.crabEyeFellDown ? "shark_empty message_NE" : "shark_empty message", true);

@@ -855,7 +855,7 @@ public class Screen43Manager : ScreenBaseScript
         mBattery.SetActive(GameManager.Instance.screen43State.batteryOnFloor);
         mPoolDoor.SetActive(GameManager.Instance.screen43State.poolDoorOpen && !GameManager.Instance.screen41State.numbersGameWon);
 
-        if (GameManager.Instance.screen43State.enterFrom == GameManager.Screen43State.EnterFromEnum.ScreenStart)
+        if (GameManager.Instance.screen43State.enterFrom == GameManager.Screen43State.EnterFromEnum.Right)
         {
             SetState(SCREEN_STATE.Enter);
             SendGameFlowEventWithCheck(AnalyticsUtils.FLOW__SCREEN43__ENTER, 0);

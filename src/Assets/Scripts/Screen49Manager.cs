@@ -3,6 +3,7 @@ using GAF.Core;
 using GAF;
 using DG.Tweening;
 using UnityEngine.UI;
+using GAFInternal.Core;
 
 public class Screen49Manager : ScreenBaseScript
 {

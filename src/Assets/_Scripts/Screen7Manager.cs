@@ -3,6 +3,7 @@ using System.Collections;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using GAF.Core;
+using GAFInternal.Core;
 
 public class Screen7Manager : ScreenBaseScript 
 {

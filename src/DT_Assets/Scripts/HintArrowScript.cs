@@ -27,7 +27,7 @@ public class HintArrowScript : MonoBehaviour
 		{
 			mAnimator.Play("SidedArrowAnimation");
 		}
-		else if(type == HintDataVO.TYPE.Doughnut)
+		else if(type == HintDataVO.TYPE.Rounded)
 		{
 			mAnimator.Play("SideArrowAnimation");
 		}

@@ -282,7 +282,7 @@ public class Screen40Manager : ScreenBaseScript
 
         Singleton<GameManager>.Instance.screen40State.birdGameWon = true;
         Singleton<GameManager>.Instance.screen44State.enterFrom = GameManager.Screen44State.EnterFromEnum.BirdGame;
-        SendScreenFinishedEvent(fadeOut: false, newScreenIndex: 45, removeScreensAfter: false);
+        SendScreenFinishedEvent(false, 45, false);
     }
 
     void WinEffectHelper(SpriteRenderer lightImage)

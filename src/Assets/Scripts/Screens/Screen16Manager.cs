@@ -3,32 +3,24 @@ using UnityEngine;
 using GAF.Core;
 using UnityEngine.UI;
 
-public class Screen19Manager : ScreenBaseScript
+public class Screen16Manager : ScreenBaseScript
 {
   //=====[ enums ]==============================
   private enum SCREEN_STATE
   {
     None = 0,
 
-    WalkInBottom,
-    WalkInFromLeft,
-    WalkInFromRight,
+    WalkInLeft,
+    WalkInRight,
+    WalkInTop,
 
-    ReadyOnBottom,
+    WaitLeft,
+    WaitRight,
+    WaitTop,
 
-    GoDown,
     GoLeft,
     GoRight,
-
-    ReadyOnLeft,
-    ReadyOnRight
-  }
-
-  private enum ExitDirection
-  {
-    Right,
-    Left,
-    Bottom
+    GoUp
   }
 
   //=====[ member variables ]===================
@@ -37,78 +29,65 @@ public class Screen19Manager : ScreenBaseScript
   private GAFBakedMovieClip mHeroGAFMovieClip;
 
   private GameObject mUIGoLeftImage;
-  private GameObject mUIGoDownImage;
   private GameObject mUIGoRightImage;
-
-  private ExitDirection mExitDirection;
+  private GameObject mUIGoUpImage;
 
   //=====[ member functions ]===================
-  public Screen19Manager()
+  public Screen16Manager()
   {
   }
 
-  // Unity events
+  //========[ Unity events ]========
   private void Start()
   {
-    mScreenIndex = ScreenConstants.SCREEN_20;
+    // Setup
+    mScreenIndex = ScreenConstants.SCREEN_17;
+    // Common initialize
     InitBaseScript();
 
-    mUIGoLeftImage = GameObject.Find("UI_AL19GoLeftImage");
-    mUIGoDownImage = GameObject.Find("UI_AD19GoDownImage");
-    mUIGoRightImage = GameObject.Find("UI_AR19GoRightImage");
+    // Setup screen variables
+    mUIGoUpImage = GameObject.Find("UI_AU16GoUpImage");
+    mUIGoLeftImage = GameObject.Find("UI_AL16GoLeftImage");
+    mUIGoRightImage = GameObject.Find("UI_AR16GoRightImage");
 
-    mHeroGAFMovieClip = GameObject.Find("hero19_baked").GetComponent<GAFBakedMovieClip>();
+    mHeroGAFMovieClip = GameObject.Find("hero16b_baked").GetComponent<GAFBakedMovieClip>();
     mHeroGAFMovieClip.on_stop_play += ((movieClip) =>
     {
       string animationSequenceName = movieClip.sequenceIndexToName(movieClip.getCurrentSequenceIndex());
 
-      if (animationSequenceName == "p12_in")
+      if (animationSequenceName == "p9_in_p10")
       {
-        SetState(SCREEN_STATE.ReadyOnBottom);
+        SetState(SCREEN_STATE.WaitLeft);
       }
-      else if (animationSequenceName == "p12_in_left")
+      else if (animationSequenceName == "p9_in_p8")
       {
-        SetState(SCREEN_STATE.ReadyOnLeft);
+        SetState(SCREEN_STATE.WaitRight);
       }
-      else if (animationSequenceName == "p12_in_right")
+      else if (animationSequenceName == "p9_in_p12")
       {
-        SetState(SCREEN_STATE.ReadyOnRight);
+        SetState(SCREEN_STATE.WaitTop);
       }
-      else if (animationSequenceName == "p12_down_right")
+      else if (animationSequenceName == "p9_idle3_p10" || animationSequenceName == "p9_idle2_to_p10")
       {
-        Singleton<GameManager>.Instance.screen20State.EnterFrom = GameManager.Screen20State.EnterFromEnum.Left;
-        SendScreenFinishedEvent(false, ScreenConstants.SCREEN_21, true);
+        // Go Left
+        SendScreenFinishedEvent(false, ScreenConstants.SCREEN_18, true);
       }
-      else if (animationSequenceName == "p12_down_left")
+      else if (animationSequenceName == "p9_idle2_to_p8" || animationSequenceName == "p9_idle1_to_p8")
       {
-        SendScreenFinishedEvent(false, ScreenConstants.SCREEN_19, true);
+        // Go Right
+        Singleton<GameManager>.Instance.screen15State.EnterFrom = GameManager.Screen15State.EnterFromEnum.Left;
+        SendScreenFinishedEvent(false, ScreenConstants.SCREEN_16, true);
       }
-      else if (animationSequenceName == "p12_left_out")
+      else if (animationSequenceName == "p9_idle3_to_p12" || animationSequenceName == "p9_idle1_to_p12")
       {
-        if (mExitDirection == ExitDirection.Right)
-        {
-          Singleton<GameManager>.Instance.screen20State.EnterFrom = GameManager.Screen20State.EnterFromEnum.Left;
-          SendScreenFinishedEvent(false, ScreenConstants.SCREEN_21, true);
-        }
-        else if (mExitDirection == ExitDirection.Bottom)
-        {
-          Singleton<GameManager>.Instance.screen16State.EnterFrom = GameManager.Screen16State.EnterFromEnum.Top;
-          SendScreenFinishedEvent(false, ScreenConstants.SCREEN_17, true);
-        }
+        // Go Up
+        Singleton<GameManager>.Instance.screen19State.EnterFrom = GameManager.Screen19State.EnterFromEnum.Bottom;
+        SendScreenFinishedEvent(false, ScreenConstants.SCREEN_20, true);
       }
-      else if (animationSequenceName == "p12_right_out")
-      {
-        if (mExitDirection == ExitDirection.Left)
-        {
-          SendScreenFinishedEvent(false, ScreenConstants.SCREEN_19, true);
-        }
-        else if (mExitDirection == ExitDirection.Bottom)
-        {
-          Singleton<GameManager>.Instance.screen16State.EnterFrom = GameManager.Screen16State.EnterFromEnum.Top;
-          SendScreenFinishedEvent(false, ScreenConstants.SCREEN_17, true);
-        }
-      }
+
     });
+
+    // Start screen 
     StartCommon();
   }
 
@@ -120,20 +99,23 @@ public class Screen19Manager : ScreenBaseScript
 
     mBackgroundImage.SetActive(true);
 
-    if (Singleton<GameManager>.Instance.screen19State.EnterFrom == GameManager.Screen19State.EnterFromEnum.Bottom)
+    if (Singleton<GameManager>.Instance.screen16State.EnterFrom == GameManager.Screen16State.EnterFromEnum.Left)
     {
-      SetState(SCREEN_STATE.WalkInBottom);
+      SetState(SCREEN_STATE.WalkInLeft);
     }
-    else if (Singleton<GameManager>.Instance.screen19State.EnterFrom == GameManager.Screen19State.EnterFromEnum.Left)
+    else if (Singleton<GameManager>.Instance.screen16State.EnterFrom == GameManager.Screen16State.EnterFromEnum.Right)
     {
-      SetState(SCREEN_STATE.WalkInFromLeft);
+      SetState(SCREEN_STATE.WalkInRight);
+
+      // Background music
+      Singleton<AudioManager>.Instance.PlayBackgroundMusicScreen(9, 1.0f, true);
     }
-    else if (Singleton<GameManager>.Instance.screen19State.EnterFrom == GameManager.Screen19State.EnterFromEnum.Right)
+    else if (Singleton<GameManager>.Instance.screen16State.EnterFrom == GameManager.Screen16State.EnterFromEnum.Top)
     {
-      SetState(SCREEN_STATE.WalkInFromRight);
+      SetState(SCREEN_STATE.WalkInTop);
     }
 
-    SendGameFlowEventWithCheck(AnalyticsUtils.FLOW__SCREEN19__ENTER, 0);
+    SendGameFlowEventWithCheck(AnalyticsUtils.FLOW__SCREEN16__ENTER, 0);
   }
 
   //=====[ Screen Logic ]=======================================================
@@ -146,102 +128,111 @@ public class Screen19Manager : ScreenBaseScript
       SCREEN_STATE nextAction = SCREEN_STATE.None;
       switch (newState)
       {
-        case SCREEN_STATE.WalkInBottom:
+        case SCREEN_STATE.WalkInLeft:
           ShowONGoingAnimation();
           mHeroGAFMovieClip.settings.wrapMode = GAFWrapMode.Once;
-          mHeroGAFMovieClip.setSequence("p12_in", true);
+          mHeroGAFMovieClip.setSequence("p9_in_p10", true);
+          Singleton<AudioManager>.Instance.PlaySound2(AudioManager.Sound_pipes_crawl_loop, true);
+          break;
+
+        case SCREEN_STATE.WalkInRight:
+          ShowONGoingAnimation();
+          mHeroGAFMovieClip.settings.wrapMode = GAFWrapMode.Once;
+          mHeroGAFMovieClip.setSequence("p9_in_p8", true);
+          Singleton<AudioManager>.Instance.PlaySound2(AudioManager.Sound_pipes_crawl_loop, true);
+          break;
+
+        case SCREEN_STATE.WalkInTop:
+          ShowONGoingAnimation();
+          mHeroGAFMovieClip.settings.wrapMode = GAFWrapMode.Once;
+          mHeroGAFMovieClip.setSequence("p9_in_p12", true);
           Singleton<AudioManager>.Instance.PlaySound3(AudioManager.Sound_pipes_land, false, 0.7f);
           break;
 
-        case SCREEN_STATE.WalkInFromLeft:
-          ShowONGoingAnimation();
-          mHeroGAFMovieClip.settings.wrapMode = GAFWrapMode.Once;
-          mHeroGAFMovieClip.setSequence("p12_in_left", true);
-          Singleton<AudioManager>.Instance.PlaySound2(AudioManager.Sound_pipes_crawl_loop, true);
-          break;
-
-        case SCREEN_STATE.WalkInFromRight:
-          ShowONGoingAnimation();
-          mHeroGAFMovieClip.settings.wrapMode = GAFWrapMode.Once;
-          mHeroGAFMovieClip.setSequence("p12_in_right", true);
-          Singleton<AudioManager>.Instance.PlaySound2(AudioManager.Sound_pipes_crawl_loop, true);
-          break;
-
-        case SCREEN_STATE.ReadyOnBottom:
-        case SCREEN_STATE.ReadyOnLeft:
-        case SCREEN_STATE.ReadyOnRight:
+        case SCREEN_STATE.WaitLeft:
           Singleton<AudioManager>.Instance.StopSound2();
-          mUIGoDownImage.SetActive(true);
           mUIGoLeftImage.SetActive(true);
           mUIGoRightImage.SetActive(true);
+          mUIGoUpImage.SetActive(true);
           HideOnGoingAnimation();
           break;
 
-        case SCREEN_STATE.GoDown:
-          if (mState == SCREEN_STATE.ReadyOnBottom)
-          {
-            Singleton<GameManager>.Instance.screen16State.EnterFrom = GameManager.Screen16State.EnterFromEnum.Top;
-            SendScreenFinishedEvent(false, ScreenConstants.SCREEN_17, true);
-          }
-          else if (mState == SCREEN_STATE.ReadyOnLeft)
-          {
-            mExitDirection = ExitDirection.Bottom;
-            mHeroGAFMovieClip.settings.wrapMode = GAFWrapMode.Once;
-            mHeroGAFMovieClip.setSequence("p12_left_out", true);
-            Singleton<AudioManager>.Instance.PlaySound2(AudioManager.Sound_pipes_crawl_loop, true);
-          }
-          else if (mState == SCREEN_STATE.ReadyOnRight)
-          {
-            mExitDirection = ExitDirection.Bottom;
-            mHeroGAFMovieClip.settings.wrapMode = GAFWrapMode.Once;
-            mHeroGAFMovieClip.setSequence("p12_right_out", true);
-            Singleton<AudioManager>.Instance.PlaySound2(AudioManager.Sound_pipes_crawl_loop, true);
-          }
+        case SCREEN_STATE.WaitRight:
+          Singleton<AudioManager>.Instance.StopSound2();
+          mUIGoLeftImage.SetActive(true);
+          mUIGoRightImage.SetActive(true);
+          mUIGoUpImage.SetActive(true);
+          HideOnGoingAnimation();
+          break;
+
+        case SCREEN_STATE.WaitTop:
+          mUIGoLeftImage.SetActive(true);
+          mUIGoRightImage.SetActive(true);
+          mUIGoUpImage.SetActive(true);
+          HideOnGoingAnimation();
           break;
 
         case SCREEN_STATE.GoLeft:
           ShowONGoingAnimation();
-          if (mState == SCREEN_STATE.ReadyOnBottom)
+          if (mState == SCREEN_STATE.WaitLeft)
+          {
+            // Go Left
+            SendScreenFinishedEvent(false, ScreenConstants.SCREEN_18, true);
+          }
+          else if (mState == SCREEN_STATE.WaitRight)
           {
             mHeroGAFMovieClip.settings.wrapMode = GAFWrapMode.Once;
-            mHeroGAFMovieClip.setSequence("p12_down_left", true);      
-            Singleton<AudioManager>.Instance.PlaySound(AudioManager.Sound_pipes_jump_and_hang);
-            Singleton<AudioManager>.Instance.PlaySound3(AudioManager.Sound_pipes_crawl_loop, true, 3.2f);
-          }
-          else if (mState == SCREEN_STATE.ReadyOnLeft)
-          {
-            SendScreenFinishedEvent(false, ScreenConstants.SCREEN_12, true);
-          }
-          else if (mState == SCREEN_STATE.ReadyOnRight)
-          {
-            mExitDirection = ExitDirection.Left;
-            mHeroGAFMovieClip.settings.wrapMode = GAFWrapMode.Once;
-            mHeroGAFMovieClip.setSequence("p12_right_out", true);
+            mHeroGAFMovieClip.setSequence("p9_idle3_p10", true);
             Singleton<AudioManager>.Instance.PlaySound2(AudioManager.Sound_pipes_crawl_loop, true);
+          }
+          else if (mState == SCREEN_STATE.WaitTop)
+          {
+            mHeroGAFMovieClip.settings.wrapMode = GAFWrapMode.Once;
+            mHeroGAFMovieClip.setSequence("p9_idle2_to_p10", true);
           }
           break;
 
         case SCREEN_STATE.GoRight:
           ShowONGoingAnimation();
-          if (mState == SCREEN_STATE.ReadyOnBottom)
+          if (mState == SCREEN_STATE.WaitRight)
           {
-            mHeroGAFMovieClip.settings.wrapMode = GAFWrapMode.Once;
-            mHeroGAFMovieClip.setSequence("p12_down_right", true);
-            Singleton<AudioManager>.Instance.PlaySound(AudioManager.Sound_pipes_jump_and_hang);
-            Singleton<AudioManager>.Instance.PlaySound3(AudioManager.Sound_pipes_crawl_loop, true, 3.2f);
+            // Go Right
+            Singleton<GameManager>.Instance.screen15State.EnterFrom = GameManager.Screen15State.EnterFromEnum.Left;
+            SendScreenFinishedEvent(false, ScreenConstants.SCREEN_16, true);
           }
-          else if (mState == SCREEN_STATE.ReadyOnLeft)
+          else if (mState == SCREEN_STATE.WaitLeft)
           {
-            mExitDirection = ExitDirection.Right;
             mHeroGAFMovieClip.settings.wrapMode = GAFWrapMode.Once;
-            mHeroGAFMovieClip.setSequence("p12_left_out", true);
+            mHeroGAFMovieClip.setSequence("p9_idle1_to_p8", true);
             Singleton<AudioManager>.Instance.PlaySound2(AudioManager.Sound_pipes_crawl_loop, true);
           }
-          else if (mState == SCREEN_STATE.ReadyOnRight)
+          else if (mState == SCREEN_STATE.WaitTop)
           {
-            // Go Right 
-            Singleton<GameManager>.Instance.screen20State.EnterFrom = GameManager.Screen20State.EnterFromEnum.Left;
-            SendScreenFinishedEvent(false, ScreenConstants.SCREEN_21, true);
+            mHeroGAFMovieClip.settings.wrapMode = GAFWrapMode.Once;
+            mHeroGAFMovieClip.setSequence("p9_idle2_to_p8", true);
+          }
+          break;
+
+        case SCREEN_STATE.GoUp:
+          ShowONGoingAnimation();
+          if (mState == SCREEN_STATE.WaitRight)
+          {
+            mHeroGAFMovieClip.settings.wrapMode = GAFWrapMode.Once;
+            mHeroGAFMovieClip.setSequence("p9_idle3_to_p12", true);
+            Singleton<AudioManager>.Instance.PlaySound(AudioManager.Sound_pipes_walk_and_jump);
+          }
+          else if (mState == SCREEN_STATE.WaitLeft)
+          {
+            mHeroGAFMovieClip.settings.wrapMode = GAFWrapMode.Once;
+            mHeroGAFMovieClip.setSequence("p9_idle1_to_p12", true);
+            Singleton<AudioManager>.Instance.PlaySound(AudioManager.Sound_pipes_walk_and_jump);
+          }
+          else if (mState == SCREEN_STATE.WaitTop)
+          {
+            // Go Up
+            Singleton<GameManager>.Instance.screen19State.EnterFrom = GameManager.Screen19State.EnterFromEnum.Bottom;
+            SendScreenFinishedEvent(false, ScreenConstants.SCREEN_20, true);
+            Singleton<AudioManager>.Instance.PlaySound(AudioManager.Sound_pipes_jump);
           }
           break;
       }
@@ -261,17 +252,17 @@ public class Screen19Manager : ScreenBaseScript
 
   public override void OnUIPress(GameObject UIObject)
   {
-    if (UIObject.Equals(mUIGoDownImage))
-    {
-      SetState(SCREEN_STATE.GoDown);
-    }
-    else if (UIObject.Equals(mUIGoLeftImage))
+    if (UIObject.Equals(mUIGoLeftImage))
     {
       SetState(SCREEN_STATE.GoLeft);
     }
     else if (UIObject.Equals(mUIGoRightImage))
     {
       SetState(SCREEN_STATE.GoRight);
+    }
+    else if (UIObject.Equals(mUIGoUpImage))
+    {
+      SetState(SCREEN_STATE.GoUp);
     }
   }
 

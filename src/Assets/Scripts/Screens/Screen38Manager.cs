@@ -305,7 +305,7 @@ public class Screen38Manager : ScreenBaseScript
 				mHookGAFMovieClip.setSequence("idle2", true);
 			}
 
-			if (Singleton<GameManager>.Instance.screen38State.TVState == GameManager.Screen38State.TVStateEnum.OnScreen)
+			if (Singleton<GameManager>.Instance.screen38State.TVState == GameManager.Screen38State.TVStateEnum.Floating)
 			{
 				mFishGAFMovieClip.settings.wrapMode = GAFInternal.Core.GAFWrapMode.Loop;
 				mFishGAFMovieClip.setSequence("idle1", true);

@@ -505,7 +505,7 @@ public class Screen44Manager : ScreenBaseScript {
 				Singleton<AudioManager>.Instance.PlayBackgroundMusicScreen(43, AppConfigurationScript.DesertChapterMusicOnVolume, true);
 				Singleton<ItemsManager>.Instance.ShowBar();
 				SetState(SCREEN_STATE.EnterFromBirdGame);
-			} else if (Singleton<GameManager>.Instance.screen44State.enterFrom == GameManager.Screen44State.EnterFromEnum.Right
+			} else if (Singleton<GameManager>.Instance.screen44State.enterFrom == GameManager.Screen44State.EnterFromEnum.RightTraffic1
 	     	 || Singleton<GameManager>.Instance.screen44State.enterFrom == GameManager.Screen44State.EnterFromEnum.RightTraffic2) {
 				if (Singleton<GameManager>.Instance.screen44State.caringElephant) {
 					Singleton<GameManager>.Instance.screen44State.caringElephant = false;
@@ -1156,7 +1156,7 @@ public class Screen44Manager : ScreenBaseScript {
 		
 		Screen44CashMachineScript.CashMashineResultEnum result = (Screen44CashMachineScript.CashMashineResultEnum)obj;
 		
-		if (result == Screen44CashMachineScript.CashMashineResultEnum.WrongCode) {
+		if (result == Screen44CashMachineScript.CashMashineResultEnum.None) {
 			mHeroGAFMovieClip.settings.wrapMode = GAFInternal.Core.GAFWrapMode.Once;
 			mHeroGAFMovieClip.setSequence("no_money");
 			Singleton<AudioManager>.Instance.PlaySound(AudioManager.Sound_s44_Cash_no_money);

@@ -519,7 +519,7 @@ public class PauseMenuScript : MonoBehaviour
             mBHintText.text = Singleton<GameManager>.Instance.playerData.payment.bHintCount.ToString();
             mPicHintText.text = Singleton<GameManager>.Instance.playerData.payment.picHintCount.ToString();
         }
-        else if (resultCode == HintsBuyCanvasScript.CloseResultEnum.BuyHint)
+        else if (resultCode == HintsBuyCanvasScript.CloseResultEnum.VideoWatched)
         {
             if (mHintType == HintTypeEnum.Binocular)
             {

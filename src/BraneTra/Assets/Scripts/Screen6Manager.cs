@@ -1674,7 +1674,7 @@ public class Screen6Manager : ScreenBaseScript
 	{
 		yield return new WaitForSeconds(0.9f);
 		
-		Singleton<AudioManager>.Instance.PlayPartyMusicScreen();
+		Singleton<AudioManager>.Instance.PlayPartyMusicScreen(1f);
 	}
 	
 	public override void OnUIPress(GameObject UIObject) 

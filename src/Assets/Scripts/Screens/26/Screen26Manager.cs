@@ -63,7 +63,7 @@ public class Screen26Manager : ScreenBaseScript
 
         GameManager.Instance.screen26State.firstTimeOnScreen = false;
 
-        Singleton<AudioManager>.Instance.PlayBackgroundMusicScreen(AudioManager.ScreenMusicNames.LevelIlGrandCanalLayerchatWav);
+        Singleton<AudioManager>.Instance.PlayBackgroundMusicScreen();
     }
 
 	////////////////////////////////////////////////////////////////////////////////////////////////////

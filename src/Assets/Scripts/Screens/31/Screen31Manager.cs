@@ -501,7 +501,7 @@ public class Screen31Manager : ScreenBaseScript
         {
             hintIndex = HintsManager.SCREEN_28_OWL_ON_SWING;
         }
-        else if(Singleton<GameManager>.Instance.screen28State.owlOnSwing && Singleton<GameManager>.Instance.screen27State.owlState == GameManager.Screen27State.OwlStateEnum.OutOfMachine)
+        else if(Singleton<GameManager>.Instance.screen28State.owlOnSwing && Singleton<GameManager>.Instance.screen27State.owlState == GameManager.Screen27State.OwlStateEnum.Regular)
         {
             hintIndex = HintsManager.SCREEN_28_OWL_ON_GROUND1;
         }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using GAF.Core;
 using GAFInternal.Core;
-using AssemblyCSharp;
 
 public class Screen39Manager : ScreenBaseScript
 {

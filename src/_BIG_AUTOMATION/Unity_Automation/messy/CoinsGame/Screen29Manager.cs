@@ -284,7 +284,7 @@ public class Screen29Manager : ScreenBaseScript
                 break;
 
             case SCREEN_STATE.HandleTree:
-                Singleton<ScreensManager>.Instance.ShowHintButtons(false);
+                Singleton<ScreensManager>.Instance.ShowHintButtons(false, false);
                 // hero starts the game
                 mHeroGAFMovieClip.settings.wrapMode = GAFWrapMode.Once;
                 mHeroGAFMovieClip.setSequence("game_start", true);
@@ -318,7 +318,7 @@ public class Screen29Manager : ScreenBaseScript
 
                 Singleton<AudioManager>.Instance.PlaySound(AudioManager.Sound_s29_pop_down);
                 ShowONGoingAnimation();
-                Singleton<ScreensManager>.Instance.ShowHintButtons(true);
+                Singleton<ScreensManager>.Instance.ShowHintButtons(true, true);
                 break;
 
             case SCREEN_STATE.WinGame:
@@ -335,7 +335,7 @@ public class Screen29Manager : ScreenBaseScript
 
                 Singleton<AudioManager>.Instance.PlaySound(AudioManager.Sound_s29_win);
                 ShowONGoingAnimation();
-                Singleton<ScreensManager>.Instance.ShowHintButtons(true);
+                Singleton<ScreensManager>.Instance.ShowHintButtons(true, true);
                 break;
             }
 
@@ -396,7 +396,7 @@ public class Screen29Manager : ScreenBaseScript
 		}
 		else if (Singleton<GameManager>.Instance.screen28State.owlOnSwing == true && 
 			Singleton<ItemsManager>.Instance.HaveItem(ItemsManager.GAME_ITEMS.S29_Owl) == true &&
-			Singleton<GameManager>.Instance.screen27State.owlState == GameManager.Screen27State.OwlStateEnum.Stand)
+			Singleton<GameManager>.Instance.screen27State.owlState == GameManager.Screen27State.OwlStateEnum.Regular)
 		{
 			hintIndex = HintsManager.SCREEN_28_OWL_ON_GROUND1;
 		}

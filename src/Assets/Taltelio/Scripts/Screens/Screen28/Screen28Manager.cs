@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using GAF.Core;
+using GAFInternal.Core;
 
 
 /// <summary>
@@ -430,7 +431,7 @@ public class Screen28Manager : ScreenBaseScript
                     }
                     else
                     if (Singleton<GameManager>.Instance.screen28State.owlOnSwing &&
-                        Singleton<GameManager>.Instance.screen27State.owlState == GameManager.Screen27State.OwlStateEnum.None)
+                        Singleton<GameManager>.Instance.screen27State.owlState == GameManager.Screen27State.OwlStateEnum.Regular)
                     {
                         mHeroGAFMovieClip.settings.wrapMode = GAFWrapMode.Once;
                         mHeroGAFMovieClip.setSequence("swing5", true);
@@ -470,7 +471,7 @@ public class Screen28Manager : ScreenBaseScript
                     }
                     else
                     if (Singleton<GameManager>.Instance.screen28State.stringInPlace && 
-                        Singleton<GameManager>.Instance.screen27State.owlState == GameManager.Screen27State.OwlStateEnum.None)
+                        Singleton<GameManager>.Instance.screen27State.owlState == GameManager.Screen27State.OwlStateEnum.Regular)
                     {
                         mHeroGAFMovieClip.settings.wrapMode = GAFWrapMode.Once;
                         mHeroGAFMovieClip.setSequence("swing3", true);
@@ -733,7 +734,7 @@ public class Screen28Manager : ScreenBaseScript
         }
         else if (Singleton<GameManager>.Instance.screen28State.owlOnSwing &&
                  Singleton<ItemsManager>.Instance.HaveItem(ItemsManager.GAME_ITEMS.S29_Owl) && 
-                 Singleton<GameManager>.Instance.screen27State.owlState == GameManager.Screen27State.OwlStateEnum.None)
+                 Singleton<GameManager>.Instance.screen27State.owlState == GameManager.Screen27State.OwlStateEnum.Regular)
         {
             hintIndex = HintsManager.SCREEN_28_OWL_ON_GROUND1;
         }

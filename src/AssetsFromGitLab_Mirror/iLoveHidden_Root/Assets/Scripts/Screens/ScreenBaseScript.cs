@@ -218,7 +218,7 @@ public class ScreenBaseScript : MonoBehaviour
                 {
                     HintDataVO handData = hintsData[i] as HintDataVO;
 
-                    if (handData.state == HintDataVO.STATE.None && handData.screenState == mCurrentStateName)
+                    if (handData.state == HintDataVO.STATE.NoActive && handData.screenState == mCurrentStateName)
                     {
                         handData.timeCounter = Time.time;
                         Debug.Log("Hint is waiting for activation. Screen state: " + mCurrentStateName + " currentTime: " + handData.timeCounter + ", for object: " + handData.obj);
@@ -260,7 +260,7 @@ public class ScreenBaseScript : MonoBehaviour
             mHintRegularArrowScript.transform.parent.transform.eulerAngles = new Vector3(0, 0, mActiveHint.angle);
             mHintRegularArrowScript.ShowHint(0, mActiveHint.type);
         }
-        else if (mActiveHint.type == HintDataVO.TYPE.Repeat)
+        else if (mActiveHint.type == HintDataVO.TYPE.Rounded)
         {
             mHintRoundedArrowScript.transform.parent.transform.position = Camera.main.ScreenToWorldPoint(((RectTransform)obj.transform).position);
             mHintRoundedArrowScript.transform.parent.transform.position = new Vector2(mHintRoundedArrowScript.transform.parent.transform.position.x + mActiveHint.xOffset, mHintRoundedArrowScript.transform.parent.transform.position.y + mActiveHint.yOffset);

@@ -286,7 +286,7 @@ public class Screen37Manager : ScreenBaseScript
                     break;
                 case SCREEN_STATE.HeroEnter:
                     ShowONGoingAnimation();
-                    if (Singleton<GameManager>.Instance.screen37State.enterFrom == GameManager.Screen37State.EnterFromEnum.Left)
+                    if (Singleton<GameManager>.Instance.screen37State.enterFrom == GameManager.Screen37State.EnterFromEnum.Right)
                     {
                         mHeroGAFMovieClip.settings.wrapMode = GAFWrapMode.Once;
                         mHeroGAFMovieClip.setSequence("out_idle", true);

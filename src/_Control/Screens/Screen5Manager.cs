@@ -415,8 +415,8 @@ public class Screen5Manager : ScreenBaseScript {
             SetState(SCREEN_STATE.WalkIn);
         }
 
-        Singleton<AudioManager>.Instance.PlayBackgroundMusicScreen(placeIntroIndex : -1,
-            fadeInSpeed : 1.0f, bDoRandom : true);
+        Singleton<AudioManager>.Instance.PlayBackgroundMusicScreen(-1,
+            1.0f, true);
     }
 
     private void SetState(SCREEN_STATE newState)
