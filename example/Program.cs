@@ -2,9 +2,11 @@
 // gives the prefabs their root scripts, puts KickStartScript into Scene1, loads Scene1, runs frames and reads typed commands.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
+using GAF.Core;
 
 public static class GameHost
 {
@@ -55,6 +57,12 @@ public static class GameHost
 	public static string ScreenName(Type script)
 	{
 		return script.Name.Replace("Manager", "");
+	}
+
+	// The screen script at a screen index, in ScreensManager's order.
+	public static Type ScreenAt(int index)
+	{
+		return Scenes.Values.SelectMany(screens => screens).ElementAt(index);
 	}
 
 	public static GameObject Add(GameObject parent, string name, params Type[] components)
@@ -112,6 +120,11 @@ public static class GameHost
 		{
 			new GameObject("KickStart").AddComponent<KickStartScript>();
 		}
+		// The hint arrows that every screen's InitBaseScript looks for: a holder with the arrow as its child.
+		foreach (string arrow in new[] { "HintArrowRegular", "HintArrowRounded" })
+		{
+			Add(new GameObject(arrow), "Arrow", typeof(HintArrowScript));
+		}
 		Type[] screens;
 		if (Scenes.TryGetValue(scene.name, out screens))
 		{
@@ -136,6 +149,12 @@ public static class GameHost
 				}
 			};
 		}
+		// The opening/closing curtain stays across scenes and plays each of its sequences once.
+		EngineHost.Prefabs["open_close_baked"] = (root) =>
+		{
+			root.AddComponent<DontDestroyScript>();
+			root.AddComponent<GAFBakedMovieClip>().settings.wrapMode = GAFInternal.Core.GAFWrapMode.Once;
+		};
 		SceneManager.sceneLoaded += OnSceneLoaded;
 		SceneManager.LoadScene("Scene1");
 	}

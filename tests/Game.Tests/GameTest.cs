@@ -1,6 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -35,14 +38,75 @@ public abstract class GameTest : IDisposable
 		EngineHost.Run(seconds);
 	}
 
-	// Saved progress at a screen, then Continue on the opening screen: the game loads that screen's scene and starts it.
-	protected void ContinueAt(int screenIndex)
+	// The screens' roots as the host builds them, by script, for the scenes loaded since the test began.
+	protected readonly Dictionary<Type, GameObject> ScreenRoots = new Dictionary<Type, GameObject>();
+
+	// Saved progress at a screen, then the game goes there as Continue does: it loads the screen's scene (the host
+	// builds its screens; `build` adds what the test clicks, before the scripts start) and starts the screen.
+	protected void ContinueAt(int screenIndex, Action<GameObject> build = null)
 	{
 		Boot();
+		Type target = GameHost.ScreenAt(screenIndex);
+		SceneManager.sceneLoaded += (scene, mode) =>
+		{
+			foreach (Type script in GameHost.Scenes[scene.name])
+			{
+				ScreenRoots[script] = GameObject.Find(GameHost.ScreenName(script));
+			}
+			if (build != null && ScreenRoots.ContainsKey(target))
+			{
+				build(ScreenRoots[target]);
+			}
+		};
 		Game.playerData.general.lastScreenPlayed = screenIndex;
 		Game.SaveData();
 		Screens.SetScreen(screenIndex);
 		EngineHost.Run(4f);
 		Assert.Equal(screenIndex, Screens.currentScreen);
+	}
+
+	// UI children under a screen's Canvas, as its scene holds them (names starting with "UI" are the clickable marks).
+	protected static void CanvasHolds(GameObject screen, params string[] names)
+	{
+		GameObject canvas = screen.transform.Find("Canvas").gameObject;
+		foreach (string name in names)
+		{
+			GameHost.Add(canvas, name, typeof(Image));
+		}
+	}
+
+	// The object of that name in a hierarchy, active or not (null when there is none).
+	protected static GameObject FindIn(GameObject root, string name)
+	{
+		if (root.name == name)
+			return root;
+		for (int i = 0; i < root.transform.childCount; i++)
+		{
+			GameObject found = FindIn(root.transform.GetChild(i).gameObject, name);
+			if (found != null)
+				return found;
+		}
+		return null;
+	}
+
+	// Clicks the object of that name in the loaded screens, as a player does (nothing happens when it is not active).
+	protected void Click(string name, float secondsAfter = 0.1f)
+	{
+		GameObject target = null;
+		foreach (GameObject root in ScreenRoots.Values)
+		{
+			target = target ?? (root != null ? FindIn(root, name) : null);
+		}
+		Assert.True(target != null, name + " is not in the scene");
+		EngineHost.Click(target);
+		EngineHost.Run(secondsAfter);
+	}
+
+	// The player data as saved on disk.
+	protected static PlayerDataVO SavedData()
+	{
+		PlayerDataVO data = new PlayerDataVO();
+		data.LoadFromString(LocalStorage.LoadPlayerData());
+		return data;
 	}
 }
