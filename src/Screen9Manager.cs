@@ -83,7 +83,7 @@ public class Screen9Manager : ScreenBaseScript
 
 		mToiletPaperItem.SetActive(!GameManager.Instance.screen9State.TookToiletPaper);
 
-		if (GameManager.Instance.screen9State.EnterFrom == GameManager.Screen9State.EnterFromEnum.Right) {
+		if (GameManager.Instance.screen9State.EnterFrom == GameManager.Screen9State.EnterFromEnum.Left) {
 			AudioManager.Instance.PlayBackgroundMusicScreen(-1, 1.0f, true);
 			
 			SetState(SCREEN_STATE.WalkIn);

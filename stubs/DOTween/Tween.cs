@@ -12,6 +12,7 @@ namespace DG.Tweening
 
 	public abstract class Tween
 	{
+		internal const float Eps = 1e-5f; // frame times summed in float may fall just short of a duration
 		internal float delay, elapsed;
 		internal int loops = 1, loopsDone;
 		internal Ease ease = Ease.OutCubic;
@@ -24,7 +25,7 @@ namespace DG.Tweening
 			if (done) return dt;
 			if (Dropped()) { done = true; return dt; }
 			elapsed += dt;
-			if (elapsed < delay) return -1f;
+			if (elapsed < delay - Eps) return -1f;
 			if (!started) { started = true; Begin(); }
 			float left = Run(elapsed - delay);
 			elapsed = delay;
@@ -69,10 +70,10 @@ namespace DG.Tweening
 		internal override float Run(float dt)
 		{
 			mTime += dt;
-			while (mTime >= mDuration)
+			while (mTime >= mDuration - Eps)
 			{
 				mApply(1f);
-				mTime -= mDuration;
+				mTime = Math.Max(0f, mTime - mDuration);
 				if (++loopsDone == loops || mDuration <= 0f) return mTime;
 			}
 			mApply(Eased(ease, mTime / mDuration));

@@ -11,7 +11,7 @@ namespace GAFInternal.Core
 
 	public interface IGAFMovieClip : IGAFBaseClip
 	{
-		void setSequence(string name, bool play = false);
+		void setSequence(string name, bool play = true);
 	}
 
 	public class GAFAnimationPlayerSettings

@@ -1,5 +1,6 @@
-// Stand-in for GAF's movie clips (GAF.Core): no art here, so sequences are named on first use and each
-// non-looping sequence lasts a fixed nominal length of game time, then stops and raises on_stop_play.
+// Stand-in for GAF's movie clips (GAF.Core): no art here, so sequences are named on first use and each round of a
+// sequence lasts a fixed nominal length of game time, then raises on_stop_play; a looping one plays on (the scripts
+// count rounds of a Loop sequence, e.g. Screen43's "rodeo_loop"), any other stops.
 using System;
 using System.Collections.Generic;
 using GAFInternal.Core;
@@ -27,8 +28,8 @@ namespace GAF.Core
 		public uint getCurrentSequenceIndex() { return mIndex; }
 		public string sequenceIndexToName(uint index) { return mNames[(int)index]; }
 
-		// Goes to the start of the named sequence; play starts it, otherwise the playing state is kept.
-		public void setSequence(string name, bool play = false)
+		// Goes to the start of the named sequence; play (the default) starts it, false holds its first frame (the scripts pass false to hold a pose).
+		public void setSequence(string name, bool play = true)
 		{
 			int index = mNames.IndexOf(name);
 			if (index < 0) { index = mNames.Count; mNames.Add(name); }
@@ -37,7 +38,7 @@ namespace GAF.Core
 			currentFrameNumber = 1;
 			mTime = 0f;
 			on_sequence_change?.Invoke(this);
-			if (play) this.play();
+			if (play) this.play(); else stop();
 		}
 
 		public void play()
@@ -53,17 +54,14 @@ namespace GAF.Core
 		{
 			if (!isPlaying) return;
 			mTime += Time.deltaTime;
-			if (mTime >= NominalSequenceLength)
+			if (mTime >= NominalSequenceLength - 1e-5f) // frame times summed in float may fall just short
 			{
-				if (settings.wrapMode == GAFWrapMode.Loop) mTime %= NominalSequenceLength;
-				else
-				{
-					mTime = NominalSequenceLength;
-					currentFrameNumber = currentSequence.startFrame + (uint)(NominalSequenceLength * settings.targetFPS) - 1;
-					isPlaying = false;
-					on_stop_play?.Invoke(this);
-					return;
-				}
+				bool loop = settings.wrapMode == GAFWrapMode.Loop;
+				mTime = loop ? mTime % NominalSequenceLength : NominalSequenceLength;
+				currentFrameNumber = currentSequence.startFrame + (uint)(NominalSequenceLength * settings.targetFPS) - 1;
+				isPlaying = loop;
+				on_stop_play?.Invoke(this);
+				return;
 			}
 			currentFrameNumber = currentSequence.startFrame + (uint)(mTime * settings.targetFPS);
 		}

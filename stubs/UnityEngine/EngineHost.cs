@@ -153,7 +153,7 @@ namespace UnityEngine
 		static void Deactivate(MonoBehaviour b)
 		{
 			if (b.mAwoken && b.enabled) Call(b, "OnDisable");
-			Halt(b);
+			foreach (Coroutine c in Coroutines.ToArray()) if (c.mOwner == b) c.Stop(); // Invokes go on while inactive, as in Unity
 		}
 		static void Halt(MonoBehaviour b)
 		{

@@ -53,7 +53,7 @@ public abstract class GameTest : IDisposable
 			{
 				ScreenRoots[script] = GameObject.Find(GameHost.ScreenName(script));
 			}
-			if (build != null && ScreenRoots.ContainsKey(target))
+			if (build != null && Array.IndexOf(GameHost.Scenes[scene.name], target) >= 0)
 			{
 				build(ScreenRoots[target]);
 			}

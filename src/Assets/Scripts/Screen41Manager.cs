@@ -31,12 +31,11 @@ using UnityEngine.UI;
 // One known solution per level (cube numbers counted 1.. in the grid's row order, top-left first):
 //   level 1: 1,2,3,4 (1+2+3+4=10); level 2: 1,5,6,2,3 (5+3+4+1+2=15); level 3: 13,14,10,11,15,16 (1+9+2+3+4+1=20).
 //
-// The scene: the screen's root (with this script) holds "Canvas" with "BackgroundImage" and, optionally:
+// The scene: the screen's root (with this script) holds "Canvas" with "BackgroundImage" and:
 //   "UI_41Battery" (Image): the battery slot mark;      "UI_41Close" (Image): the close mark;
 //   "DT_41BatteryImage" (Image): the battery, shown once it is in;   "DT_41TargetText" (Text): the target;
-//   "DT_41Cubes": the board, its children the cubes in row order, each with an Image (background),
+//   "DT_41Cubes": the board, its GRID_SIZE x GRID_SIZE children the cubes in row order, each with an Image (background),
 //     a NumbersGameCubeScript, a Text child and Image children "NumberGameFrameImage" and "NumberGameArrowImage".
-// Whatever of these the Canvas does not hold is made here, plain and without art (cubes laid out on a grid).
 // The three static sprites are loaded from Resources (NumbersGame/...).
 public class Screen41Manager : ScreenBaseScript
 {
@@ -56,7 +55,6 @@ public class Screen41Manager : ScreenBaseScript
     private const float BATTERY_IN_TIME = 1.0f;
     private const float LEVEL_WON_TIME = 1.5f;
     private const float GAME_WON_TIME = 2.0f;
-    private const float CUBE_SPACING = 120f;
 
     // The cubes' numbers in row order, and each level's target.
     private static readonly int[][] LEVEL_NUMBERS = new int[][]
@@ -84,25 +82,13 @@ public class Screen41Manager : ScreenBaseScript
     {
         mScreenIndex = 42;
         DoNotShowHints = true;
-
-        Transform canvas = transform.Find("Canvas");
-        if (canvas == null)
-        {
-            canvas = transform;
-        }
-
-        mUIBattery = GetCanvasChild(canvas, "UI_41Battery", true);
-        mUIClose = GetCanvasChild(canvas, "UI_41Close", true);
-        mBatteryImage = GetCanvasChild(canvas, "DT_41BatteryImage", true);
-        GameObject targetText = GetCanvasChild(canvas, "DT_41TargetText", false);
-        mTargetText = targetText.GetComponent<Text>();
-        if (mTargetText == null)
-        {
-            mTargetText = targetText.AddComponent<Text>();
-        }
-        PrepareCubes(GetCanvasChild(canvas, "DT_41Cubes", false).transform);
-
         InitBaseScript();
+
+        mUIBattery = GameObject.Find("UI_41Battery");
+        mUIClose = GameObject.Find("UI_41Close");
+        mBatteryImage = GameObject.Find("DT_41BatteryImage");
+        mTargetText = GameObject.Find("DT_41TargetText").GetComponent<Text>();
+        mCubes = GameObject.Find("DT_41Cubes").GetComponentsInChildren<NumbersGameCubeScript>();
 
         FrameSprite = Resources.Load<Sprite>("NumbersGame/NumbersGameFrame");
         ArrowSprite1 = Resources.Load<Sprite>("NumbersGame/NumbersGameArrow1");
@@ -111,62 +97,7 @@ public class Screen41Manager : ScreenBaseScript
         hintsData = new ArrayList();
         hintsData.Add(new HintDataVO(mUIBattery, SCREEN_STATE.WaitingForBattery.ToString(), 10f, 0f, HintDataVO.TYPE.Rounded, 0, 0));
 
-        mBatteryImage.SetActive(GameManager.Instance.screen41State.baterryIsIn);
-        SetPower(false);
-
         StartCommon();
-    }
-
-    // The Canvas child of that name as the scene holds it, else a plain one made here.
-    private GameObject GetCanvasChild(Transform canvas, string childName, bool withImage)
-    {
-        for (int i = 0; i < canvas.childCount; i++)
-        {
-            if (canvas.GetChild(i).name == childName)
-            {
-                return canvas.GetChild(i).gameObject;
-            }
-        }
-
-        GameObject child = AddChild(canvas, childName);
-        if (withImage)
-        {
-            child.AddComponent<Image>();
-        }
-        return child;
-    }
-
-    private GameObject AddChild(Transform parent, string childName)
-    {
-        GameObject child = new GameObject(childName);
-        child.transform.SetParent(parent, false);
-        return child;
-    }
-
-    // The board's children are the cubes in row order; missing cubes are made with the parts the cube script uses.
-    private void PrepareCubes(Transform board)
-    {
-        int numOfCubes = GRID_SIZE * GRID_SIZE;
-        for (int i = board.childCount; i < numOfCubes; i++)
-        {
-            GameObject cube = AddChild(board, "NumbersGameCube" + (i + 1));
-            cube.AddComponent<Image>();
-            cube.transform.localPosition = new Vector3((i % GRID_SIZE - (GRID_SIZE - 1) / 2f) * CUBE_SPACING, ((GRID_SIZE - 1) / 2f - i / GRID_SIZE) * CUBE_SPACING, 0);
-            AddChild(cube.transform, "NumberGameText").AddComponent<Text>();
-            AddChild(cube.transform, "NumberGameFrameImage").AddComponent<Image>();
-            AddChild(cube.transform, "NumberGameArrowImage").AddComponent<Image>();
-        }
-
-        mCubes = new NumbersGameCubeScript[numOfCubes];
-        for (int i = 0; i < numOfCubes; i++)
-        {
-            GameObject cube = board.GetChild(i).gameObject;
-            mCubes[i] = cube.GetComponent<NumbersGameCubeScript>();
-            if (mCubes[i] == null)
-            {
-                mCubes[i] = cube.AddComponent<NumbersGameCubeScript>();
-            }
-        }
     }
 
     public override void OnStartScreen()

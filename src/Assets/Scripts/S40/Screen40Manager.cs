@@ -282,6 +282,7 @@ public class Screen40Manager : ScreenBaseScript
 
         Singleton<GameManager>.Instance.screen40State.birdGameWon = true;
         Singleton<GameManager>.Instance.screen44State.enterFrom = GameManager.Screen44State.EnterFromEnum.BirdGame;
+        Singleton<ScreensManager>.Instance.mOpeningMovie.on_stop_play -= OnOpeningMovieStop;
         SendScreenFinishedEvent(false, 45, false);
     }
 
@@ -317,6 +318,7 @@ public class Screen40Manager : ScreenBaseScript
     {
         // We won't save any progress because of users's feedback
         Singleton<GameManager>.Instance.screen44State.enterFrom = GameManager.Screen44State.EnterFromEnum.BirdGame;
+        Singleton<ScreensManager>.Instance.mOpeningMovie.on_stop_play -= OnOpeningMovieStop;
         SendScreenFinishedEvent(false, 45);
     }
 

@@ -50,6 +50,7 @@ public class BirdGameLevel3Script : BirdGameLevelBase {
                 mElevatorsScript[i].Reset();
             }
             mAnimator.Play("BirdGameLevel3LightsOnAnimation");
+            mIsLightOff = false;
             mButtonScript.Reset();
             mSwitchScript.Reset();
             mBirdGameGateScript.Reset();
