@@ -441,6 +441,12 @@ public static class GameHost
 				EngineHost.Click(GameObject.Find(words[1]));
 				break;
 			case "send":
+				if (words[2].StartsWith("OnBuyPart"))
+				{
+					// The dev panel's chapter switches: the start does not open a chapter that was not bought.
+					Console.WriteLine("Not sent: chapters open only through a purchase");
+					return true;
+				}
 				GameObject target = GameObject.Find(words[1]);
 				target.SendMessage(words[2], words.Length > 3 ? ParseArgument(target, words[2], words[3]) : null);
 				break;
