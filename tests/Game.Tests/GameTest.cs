@@ -89,14 +89,21 @@ public abstract class GameTest : IDisposable
 		return null;
 	}
 
+	// The object of that name in the loaded screens, active or not (null when there is none).
+	protected GameObject Mark(string name)
+	{
+		GameObject found = null;
+		foreach (GameObject root in ScreenRoots.Values)
+		{
+			found = found ?? (root != null ? FindIn(root, name) : null);
+		}
+		return found;
+	}
+
 	// Clicks the object of that name in the loaded screens, as a player does (nothing happens when it is not active).
 	protected void Click(string name, float secondsAfter = 0.1f)
 	{
-		GameObject target = null;
-		foreach (GameObject root in ScreenRoots.Values)
-		{
-			target = target ?? (root != null ? FindIn(root, name) : null);
-		}
+		GameObject target = Mark(name);
 		Assert.True(target != null, name + " is not in the scene");
 		EngineHost.Click(target);
 		EngineHost.Run(secondsAfter);
@@ -108,5 +115,21 @@ public abstract class GameTest : IDisposable
 		PlayerDataVO data = new PlayerDataVO();
 		data.LoadFromString(LocalStorage.LoadPlayerData());
 		return data;
+	}
+
+	// The GAF clip of the scene object of that name.
+	protected static GAF.Core.GAFBakedMovieClip Clip(string name)
+	{
+		return GameObject.Find(name).GetComponent<GAF.Core.GAFBakedMovieClip>();
+	}
+
+	// Frames until the game shows `done` (at most `seconds` of game time).
+	protected static void RunUntil(Func<bool> done, float seconds = 20f)
+	{
+		for (float waited = 0f; !done() && waited < seconds; waited += EngineHost.FrameTime)
+		{
+			EngineHost.Step();
+		}
+		Assert.True(done());
 	}
 }

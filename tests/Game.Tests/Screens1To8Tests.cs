@@ -482,22 +482,8 @@ public class Screens1To8Tests : GameTest
 		}
 	}
 
-	private static void RunUntil(System.Func<bool> condition)
-	{
-		for (int frames = 0; !condition() && frames < 600; frames++)
-		{
-			EngineHost.Step();
-		}
-		Assert.True(condition());
-	}
-
 	private GameObject Canvas(System.Type screen, string name)
 	{
 		return FindIn(ScreenRoots[screen], name);
-	}
-
-	private static GAF.Core.GAFBakedMovieClip Clip(string name)
-	{
-		return GameObject.Find(name).GetComponent<GAF.Core.GAFBakedMovieClip>();
 	}
 }

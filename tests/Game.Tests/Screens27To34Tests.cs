@@ -515,9 +515,4 @@ public class Screens27To34Tests : GameTest
 		ScreenRoots[screen].GetComponent<ScreenBaseScript>().on_screen_finish += (save, next, keepMusic) => finishes.Add((save, next, keepMusic));
 		return finishes;
 	}
-
-	private static GAFBakedMovieClip Clip(string name)
-	{
-		return GameObject.Find(name).GetComponent<GAFBakedMovieClip>();
-	}
 }

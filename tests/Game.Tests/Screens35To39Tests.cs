@@ -675,29 +675,4 @@ public class Screens35To39Tests : GameTest
 	{
 		return ScreenRoots[typeof(T)].GetComponent<T>();
 	}
-
-	private GameObject Mark(string name)
-	{
-		foreach (GameObject root in ScreenRoots.Values)
-		{
-			GameObject found = root != null ? FindIn(root, name) : null;
-			if (found != null)
-				return found;
-		}
-		throw new ArgumentException(name + " is not in the scene");
-	}
-
-	private static GAFBakedMovieClip Clip(string name)
-	{
-		return GameObject.Find(name).GetComponent<GAFBakedMovieClip>();
-	}
-
-	private static void RunUntil(Func<bool> done, float seconds = 10f)
-	{
-		for (float waited = 0f; !done() && waited < seconds; waited += EngineHost.FrameTime)
-		{
-			EngineHost.Step();
-		}
-		Assert.True(done());
-	}
 }

@@ -47,28 +47,6 @@ public class Screens40To49Tests : GameTest
 		};
 	}
 
-	// Frames until the game shows `done` (at most `seconds` of game time).
-	private static void RunUntil(Func<bool> done, float seconds = 10f)
-	{
-		for (float t = 0; t < seconds && !done(); t += EngineHost.FrameTime)
-		{
-			EngineHost.Step();
-		}
-		Assert.True(done());
-	}
-
-	// A mark under a loaded screen's Canvas, active or not.
-	private GameObject Mark(string name)
-	{
-		foreach (GameObject root in ScreenRoots.Values)
-		{
-			GameObject found = root != null ? FindIn(root, name) : null;
-			if (found != null)
-				return found;
-		}
-		return null;
-	}
-
 	private static GameObject Cube(int number)
 	{
 		return GameObject.Find("NumbersGameCube" + number);

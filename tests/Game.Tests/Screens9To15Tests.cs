@@ -42,11 +42,6 @@ public class Screens9To15Tests : GameTest
 		return Marks[GameHost.ScreenAt(screenIndex)].Any(mark => FindIn(ScreenRoots[GameHost.ScreenAt(screenIndex)], mark).activeInHierarchy);
 	}
 
-	private static GAFBakedMovieClip Clip(string name)
-	{
-		return GameObject.Find(name).GetComponent<GAFBakedMovieClip>();
-	}
-
 	// The game goes to the room, entered as a neighbour's exit sets it, and the hero walks in.
 	private void Enter(int screenIndex, Action side)
 	{
