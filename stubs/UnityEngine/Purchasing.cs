@@ -1,4 +1,4 @@
-// Stand-in for Unity IAP (UnityEngine.Purchasing): an offline store; products have no price and every purchase fails, unless a test approves it.
+// Stand-in for Unity IAP (UnityEngine.Purchasing): an offline store; products have no price and every purchase fails, unless a test approves it or delivers a promotion.
 using System.Collections.Generic;
 
 namespace UnityEngine.Purchasing
@@ -86,7 +86,7 @@ namespace UnityEngine.Purchasing
         public Product purchasedProduct { get; }
     }
 
-    // The store the stand-in answers with; unpaid unless a test approves a purchase.
+    // The store the stand-in answers with; unpaid unless a test approves a purchase or delivers a promotion.
     public sealed class StandInStore : IStoreController
     {
         static string sApprovedProductId;
@@ -94,9 +94,13 @@ namespace UnityEngine.Purchasing
         // Test-only: the next purchase of this product (and only it) succeeds; null withdraws the approval.
         public static void ApproveNextPurchase(string productId) { sApprovedProductId = productId; }
 
+        // Test-only: the store delivers a purchase of this product that the game did not ask for (a promotion redeemed outside it).
+        public static void DeliverPromotion(string productId) { sStore.Deliver(sStore.products.WithID(productId), "promotion-by-test"); }
+
+        static StandInStore sStore;
         readonly IStoreListener mListener;
 
-        internal StandInStore(IStoreListener listener, ProductCollection products) { mListener = listener; this.products = products; }
+        internal StandInStore(IStoreListener listener, ProductCollection products) { mListener = listener; this.products = products; sStore = this; }
 
         public ProductCollection products { get; }
 
@@ -108,7 +112,12 @@ namespace UnityEngine.Purchasing
                 return;
             }
             sApprovedProductId = null;
-            product.receipt = "{\"Store\":\"StandInStore\",\"TransactionID\":\"" + product.definition.id + "\",\"Payload\":\"approved-by-test\"}";
+            Deliver(product, "approved-by-test");
+        }
+
+        void Deliver(Product product, string payload)
+        {
+            product.receipt = "{\"Store\":\"StandInStore\",\"TransactionID\":\"" + product.definition.id + "\",\"Payload\":\"" + payload + "\"}";
             mListener.ProcessPurchase(new PurchaseEventArgs(product));
         }
     }

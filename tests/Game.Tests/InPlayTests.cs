@@ -257,22 +257,16 @@ public class InPlayTests : GameTest
 	}
 
 	[Fact]
-	public void MessageAndPromotionalPopupsShowTheirTextsAndGo()
+	public void MessagePopupShowsItsTextAndGoes()
 	{
 		ContinueAtScreen2();
 		PopupMessageCanvasScript.ShowPopup("Purchase restored");
-		PromotionalIAPCanvasScript.ShowPopup(Constants.IAP_GAME_PART_2);
 		EngineHost.Run(0.6f);
 		Assert.Equal("Purchase restored", GameObject.Find("PopupMessageCanvas(Clone)").GetComponentInChildren<Text>().text);
-		Assert.True(Game.popupsManager.PromotionalIAP);
-		Assert.Equal(LangScript.getString("OPEN_SCREEN__PROMOTIONAL_CHAPTER2"), GameObject.Find("PromotionalIAPText").GetComponent<Text>().text);
 
 		GameObject.Find("PopupMessageCanvas(Clone)").SendMessage("ShowAnimationFinished");
-		GameObject.Find("PromotionalIAPCanvas(Clone)").SendMessage("OnUIYesButtonPressed");
 		EngineHost.Run(1f);
 		Assert.Null(Object.FindObjectOfType<PopupMessageCanvasScript>());
-		Assert.Null(Object.FindObjectOfType<PromotionalIAPCanvasScript>());
-		Assert.False(Game.popupsManager.PromotionalIAP);
 		Assert.Empty(EngineHost.Exceptions);
 	}
 }

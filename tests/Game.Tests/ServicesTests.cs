@@ -89,12 +89,39 @@ public class ServicesTests : GameTest
 		StandInStore.ApproveNextPurchase(Constants.IAP_GAME_PART_2a);
 		chapter.UIOnBuyButtonPressed();
 		Assert.True(savedAtSuccess);
+		Assert.Null(Object.FindObjectOfType<PromotionalIAPCanvasScript>());
 		Assert.Equal("BuyMoreContentCanvasPopOutAnimation", chapter.GetComponent<Animator>().LastPlayed);
 		chapter.OnPopoutAnimationFinished(); // the pop-out clip's event
 		EngineHost.Run(0.1f);
 		Assert.True(chapter == null);
 		Assert.Equal(new[] { "event__ucPart2P:" }, mHeard);
 		Assert.Equal(8, Screens.currentScreen);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void PromotedChapter2FromTheStoreIsSavedAndThankedWithThePromotionalPopupAndEscapeAsksNothing()
+	{
+		Boot();
+		Object.FindObjectOfType<PricavyPolicyScript>().OnUIAcceptButtonPressed();
+		EngineHost.Run(1.5f);
+		StandInStore.DeliverPromotion(Constants.IAP_GAME_PART_2);
+		EngineHost.Run(0.6f);
+		Assert.True(SavedData().payment.part2Open);
+		Assert.True(Game.popupsManager.PromotionalIAP);
+		Assert.Equal(LangScript.getString("OPEN_SCREEN__PROMOTIONAL_CHAPTER2"), GameObject.Find("PromotionalIAPText").GetComponent<Text>().text);
+		EngineHost.PressKey(KeyCode.Escape); // closes the popup; the main menu asks nothing
+		EngineHost.Run(1f);
+		Assert.False(Game.popupsManager.RUSureExitPopupOpen);
+		Assert.False(Game.popupsManager.PromotionalIAP);
+
+		StandInStore.DeliverPromotion(Constants.IAP_HAPPY_BUNDLE1);
+		EngineHost.Run(0.6f);
+		Assert.True(Game.popupsManager.PromotionalIAP);
+		GameObject.Find("PromotionalIAPCanvas(Clone)").SendMessage("OnUIYesButtonPressed");
+		EngineHost.Run(1f);
+		Assert.Null(Object.FindObjectOfType<PromotionalIAPCanvasScript>());
+		Assert.False(Game.popupsManager.PromotionalIAP);
 		Assert.Empty(EngineHost.Exceptions);
 	}
 

@@ -7,6 +7,7 @@ public class MyIAPManager : Singleton<MyIAPManager>, IStoreListener
     IStoreController mStoreController;
 
     public string mLastPaymentId;
+    string mAskedProductId;
 
     protected MyIAPManager()
     {
@@ -65,6 +66,7 @@ public class MyIAPManager : Singleton<MyIAPManager>, IStoreListener
             Singleton<EventManagerScript>.Instance.TriggerEvent(EventManagerScript.EVENT__PAYMENT_FAILED, productId);
             return;
         }
+        mAskedProductId = productId;
         mStoreController.InitiatePurchase(product);
     }
 
@@ -91,6 +93,10 @@ public class MyIAPManager : Singleton<MyIAPManager>, IStoreListener
 
         Singleton<GameManager>.Instance.SaveData();
         Singleton<EventManagerScript>.Instance.TriggerEvent(EventManagerScript.EVENT__PAYMENT_SUCCESS, id);
+        if (id != mAskedProductId)
+        {
+            PromotionalIAPCanvasScript.ShowPopup(id);
+        }
         return PurchaseProcessingResult.Complete;
     }
 
