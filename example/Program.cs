@@ -53,6 +53,92 @@ public static class GameHost
 		{ "PatternGame/PatternGameCanvas", new[] { typeof(PatternGameScript), typeof(PatternGameControllerScript) } },
 	};
 
+	// The marks each screen's scene holds under its Canvas: the clickable marks its script looks up and compares in OnUIPress,
+	// and the DT_/NM_ children it finds there.
+	public static readonly Dictionary<Type, string[]> Marks = new Dictionary<Type, string[]>
+	{
+		{ typeof(Screen1Manager), new[] { "UIRedBallImage", "UIFlowerImage", "UIOutImage", "UIWomanImage" } },
+		{ typeof(Screen2Manager), new[] { "UIPressRedLightImage", "UIPressWholeTableImage", "UITakeCupImage", "UIPureWaterImage",
+			"UIBigBottleImage" } },
+		{ typeof(Screen3Manager), new[] { "UIPinyataPositionImage", "UI_ARGoRightPositionImage", "UISwitchPositionImage",
+			"UIBroomPositionImage", "UIMachinePositionImage", "UIMachineRightPositionImage", "UIToolPositionImage", "UI_ARExitPositionImage",
+			"UI_ALGoLeftPositionImage", "UITakeToyPositionImage" } },
+		{ typeof(Screen4Manager), new[] { "UIGoToStairsLeftPositionImage", "UIStairsPositionImage", "UIElevatorPositionImage",
+			"UIElevatorOutPositionImage", "UIElevatorGamePositionImage", "NM_GameButton0Image", "NM_GameButton1Image", "NM_GameButton2Image",
+			"NM_GameButton3Image", "NM_GameButton4Image", "NM_GameButtonCloseImage" } },
+		{ typeof(Screen5Manager), new[] { "UILightImage", "UIFlyPositionImage", "UIPictureGamePositionImage", "UIPicCodePositionImage",
+			"UICoffeePositionImage", "UIPepperPositionImage", "UITakeFireFromSafeImage", "UICoffeeFireImage", "UICoffeeLoveImage",
+			"UICoffeeTakeCupImage", "UIFlyGamePositionImage", "UI_ALGoLeftScreenImage", "NM_GameButton0Image", "NM_GameButton1Image",
+			"NM_GameButton2Image", "NM_GameButton3Image", "NM_GameButton4Image", "NM_GameButton5Image", "NM_GameButtonCloseImage",
+			"NM_PictureCloseImage", "NM_SafeCloseImage" } },
+		{ typeof(Screen6Manager), new[] { "UIWormImage", "UIBookImage", "UIFanImage", "UIDeskRightImage", "UILightPositionImage",
+			"UI_ARGoToRightScreenImage", "UIPigCoffeeImage", "UIBackFromUnder", "UIBirdHeadPositinImage", "UIDeskCenterImage",
+			"UIDeskLeftImage", "UIPenPositionImage", "UILeafPositionImage", "UIExitFanImage", "UIBunnyImage", "UICandyImage",
+			"UIPineappleCupImage", "UIBoardImage", "UI_ALExitLeftImage" } },
+		{ typeof(Screen7Manager), new[] { "UIDoorRightImage", "UIDoorLeftImage", "UIDoorOOOImage", "UI_ALExitLeftImage",
+			"UIScrewDriverImage" } },
+		{ typeof(Screen8Manager), new[] { "UIOpenImage", "UIWaterPipeImage", "UI_ARExitRightImage" } },
+		{ typeof(Screen9Manager), new[] { "UI_AU9GoUpImage", "UI_AL9ExitLeft" } },
+		{ typeof(Screen10Manager), new[] { "UI_AL10GoLeftImage", "UI_AD10GoDownImage", "UI_AR10GoRightImage" } },
+		{ typeof(Screen11Manager), new[] { "UI_AL11GoLeftImage", "UI_AR11GoRightImage" } },
+		{ typeof(Screen12Manager), new[] { "UI_AL12GoLeftImage", "UI_AR12GoRightImage", "UI_AU12GoUpImage" } },
+		{ typeof(Screen13Manager), new[] { "UI_AU13GoLeftUpImage", "UI_AL13GoLeftImage" } },
+		{ typeof(Screen14Manager), new[] { "UI_AD14GoLeftDownImage", "UI_AL14GoLeftImage" } },
+		{ typeof(Screen15Manager), new[] { "UI_AD15GoDownImage", "UI_AL15GoLeftImage", "UI_AR15GoRightImage" } },
+		{ typeof(Screen16Manager), new[] { "UI_AU16GoUpImage", "UI_AL16GoLeftImage", "UI_AR16GoRightImage" } },
+		{ typeof(Screen17Manager), new[] { "UI_AR17GoRightImage" } },
+		{ typeof(Screen18Manager), new[] { "UI_AR18GoRightImage" } },
+		{ typeof(Screen19Manager), new[] { "UI_AL19GoLeftImage", "UI_AD19GoDownImage", "UI_AR19GoRightImage" } },
+		{ typeof(Screen20Manager), new[] { "UI_AL20GoLeftImage", "UI_AR20GoRightImage" } },
+		{ typeof(Screen21Manager), new[] { "UI_AL21GoLeftImage", "UI_AD21GoDownImage" } },
+		{ typeof(Screen22Manager), new[] { "UI_AD22GoDownImage", "UI_AU22GoUpImage" } },
+		{ typeof(Screen23Manager), new[] { "UI_AD23GoDownImage", "UI_AU23GoUpImage" } },
+		{ typeof(Screen24Manager), new[] { "UI_AL24GoLeftImage", "UI_AU24GoUpImage" } },
+		{ typeof(Screen25Manager), new[] { "UI_AL25GoLeftImage", "UI_AR25GoRightImage" } },
+		{ typeof(Screen26Manager), new[] { "UI26ToiletPaper", "UI_AR26ExitRight" } },
+		{ typeof(Screen27Manager), new[] { "UI27OwlImage", "UI27CoinImage", "UI_AL27GoLeftImage" } },
+		{ typeof(Screen28Manager), new[] { "UI_AL28GoLeftImage", "UI_AR28GoRightImage", "UI28TVImage", "UI28StringImage", "UI28SwingImage",
+			"UI28SpoonImage" } },
+		{ typeof(Screen29Manager), new[] { "UI_AL29GoLeftImage", "UI_AR29GoRightImage", "UI29TreeImage" } },
+		{ typeof(Screen30Manager), new[] { "UI_AL30GoLeftImage", "UI_AR30GoRightImage", "UI30RemoteImage", "NUI30UIManPresss1", "NUI30UIManPresss2",
+			"NUI30UIManPresss3", "NUI30UIManPresss4", "NUI30UIManPresss5", "NUI30UIManPresss6" } },
+		{ typeof(Screen31Manager), new[] { "UI_AL31GoLeftImage", "UI_AR31GoRightImage", "UI31CoinImage", "UI31ScissorsImage", "UI31DigImage" } },
+		{ typeof(Screen32Manager), new[] { "UI_AR32GoRightImage", "UI_AL32GoLeftImage", "UI32GameImage" } },
+		{ typeof(Screen33Manager), new[] { "UI_AL33GoLeftImage" } },
+		{ typeof(Screen34Manager), new[] { "UI34FlowerImage" } },
+		{ typeof(Screen35Manager), new[] { "UI_35CableImage", "UI_35GoWaterImage", "UI_35FishermanImage", "UI_35Idle1Image",
+			"UI_35Idle2Image", "UI_AL35OutLeftImage", "UI_AL35OutLeftAfterWinGameImage", "UI_35ConnectCableImage", "UI_35FishImage" } },
+		{ typeof(Screen36Manager), new[] { "UI_36TV", "UI_36Phone", "UI_36IdleLeft", "UI_AL36GoOutLeft", "UI_AR36GoOutRight", "UI_36Cable",
+			"UI_36Eye", "UI_36Worm", "UI_36Crab", "UI_36Shark", "UI_36FishTank", "DT_36Fish1", "DT_36Fish2", "DT_36Fish3", "UI_36IdleRight" } },
+		{ typeof(Screen37Manager), new[] { "UI_37BirdmanImage", "UI_37FishermanImage", "UI_37AntenaImage", "UI_AR37ExitRightImage",
+			"UI_37PipeImage", "UI_37CableImage", "UI_37TVImage" } },
+		{ typeof(Screen38Manager), new[] { "UI_38FishImage", "UI_38HookImage", "UI_38AnchoreImage", "UI_38ButtonImage", "UI_38DoorImage",
+			"UI_38HeroFirstPlaceImage", "UI_38TVOnFloor", "UI_38TopImage", "UI_38LeftButtonImage" } },
+		{ typeof(Screen39Manager), new[] { "UI_39GoInCaveImage", "UI_39RightCableImage", "UI_39OutRight", "UI_39IdleRightImage",
+			"UI_39GuitarImage", "UI_39LeftCableImage", "UI_39GuitarUpImage", "UI_39Eye" } },
+		{ typeof(Screen41Manager), new[] { "UI_41Battery", "UI_41Close", "DT_41BatteryImage" } },
+		{ typeof(Screen42Manager), new[] { "UI_42RightHero1Image", "UI_42RightHero2Image", "UI_42RightHero3Image", "UI_42RightBoss1Image",
+			"UI_42RightBoss2Image", "UI_42RightBoss3Image", "UI_42LeftHero1Image", "UI_42LeftHero2Image", "UI_42LeftHero3Image",
+			"UI_42LeftBoss1Image", "UI_42LeftBoss2Image", "UI_42LeftBoss3Image", "UI_42BoatLeftSeat1Image", "UI_42BoatLeftSeat2Image",
+			"UI_42BoatRightSeat1Image", "UI_42BoatRightSeat2Image", "DT_42BoatMoveButton" } },
+		{ typeof(Screen43Manager), new[] { "UI_43HeroIdleRight", "UI_43HeroIdleCenter", "UI_43HeroIdleLeft", "UI_43BirdIdleRight",
+			"UI_43BirdIdleLeft", "UI_43Elephent", "UI_43ElephentRodeo", "UI_43Horse", "UI_43Lizard", "UI_43HorseDance", "UI_43Key",
+			"UI_43Pool", "UI_43Battery" } },
+		{ typeof(Screen44Manager), new[] { "UI_44Stick", "UI_AR44ExitRight", "UI_AL44ExitLeft", "UI_CashMachine", "UI_BirdIdle",
+			"UI_HeroIdle", "UI_Giraffe", "UI_ArmadiloMoney", "UI_MachineHole", "UI_Elephant", "UI_HeoIdle5", "UI_BirdIdle5", "UI_Paper",
+			"UI_Skull", "UI_44ArmadilAndGiraffe", "UI_44LeftArea", "UI_AL44ExitLeftStrong" } },
+		{ typeof(Screen45Manager), new[] { "UI_AL45LeftArea", "UI_45Bird", "UI_45HeroRight", "UI_45Cactus1", "UI_45CactusSleep",
+			"UI_45CactusBall1", "UI_45CactusBall2", "UI_45Cactus2", "UI_AR45RightArea", "UI_45Boss", "UI_45BossTestFunny",
+			"UI_45BossTestStrength", "UI_45BossTestBrain", "UI_AR45OutRight" } },
+		{ typeof(Screen46Manager), new[] { "UI_46Elephant", "UI_46Wheel", "UI_46HeroIdle", "UI_46BirdIdle", "UI_46PollUp", "UI_46PollDown",
+			"UI_46GoLeft" } },
+		{ typeof(Screen47Manager), new[] { "UI_47Giraffe", "UI_47Armadila", "UI_47Ball", "UI_47Bottle", "UI_47MonkeyDriver",
+			"UI_47BackFromMonkeyGame", "UI_47BackToMonkeyGame", "UI_47ExitLeft", "UI_47Wheel", "UI_47Door1", "UI_47Door2",
+			"UI_47Door3", "UI_47Door4", "UI_47Door5" } },
+		{ typeof(Screen48Manager), new[] { "UI_48Hug" } },
+		{ typeof(Screen49Manager), new[] { "UI_49Elevator", "UI_49HeroIdle2" } },
+	};
+
 	// The name of a screen's root object: its script's name without "Manager".
 	public static string ScreenName(Type script)
 	{
@@ -82,6 +168,14 @@ public static class GameHost
 		GameObject screen = new GameObject(ScreenName(script));
 		GameObject canvas = Add(screen, "Canvas", typeof(Canvas));
 		Add(canvas, "BackgroundImage", typeof(Image));
+		string[] marks;
+		if (Marks.TryGetValue(script, out marks))
+		{
+			foreach (string mark in marks)
+			{
+				Add(canvas, mark, typeof(Image));
+			}
+		}
 		if (script == typeof(OpeningScreenManager))
 		{
 			BuildOpeningScreen(screen);
@@ -94,13 +188,10 @@ public static class GameHost
 			}
 			Add(canvas, "SkipButton", typeof(Image), typeof(Button));
 		}
-		else if (script == typeof(Screen2Manager))
+		else if (script == typeof(Screen5Manager))
 		{
-			// Screen2's marks, which its binocular hint circles.
-			foreach (string mark in new[] { "UIPressRedLightImage", "UIPressWholeTableImage", "UITakeCupImage", "UIPureWaterImage", "UIBigBottleImage" })
-			{
-				Add(canvas, mark, typeof(Image));
-			}
+			// The fly game's fly circles all along.
+			Add(screen, "fly5_baked", typeof(GAFBakedMovieClip)).GetComponent<GAFBakedMovieClip>().setSequence("fly");
 		}
 		else if (script == typeof(Screen6Manager))
 		{
@@ -111,6 +202,18 @@ public static class GameHost
 				movie.settings.wrapMode = GAFInternal.Core.GAFWrapMode.Once;
 				movie.setSequence(clip[1]);
 			}
+		}
+		else if (script == typeof(Screen35Manager))
+		{
+			BuildTVButtons(screen, canvas, i => "DT_ns35_TV" + (i + 1) + "Image", 0, 15);
+		}
+		else if (script == typeof(Screen36Manager))
+		{
+			BuildTVButtons(screen, canvas, i => "DT_ns36TV" + i + "Image", 0, 5);
+		}
+		else if (script == typeof(Screen38Manager))
+		{
+			BuildTVButtons(screen, canvas, i => "DT_ns38_TV" + (i + 1) + "Image", 2, 7);
 		}
 		else if (script == typeof(Screen40Manager))
 		{
@@ -126,6 +229,16 @@ public static class GameHost
 		}
 		screen.AddComponent(script);
 		return screen;
+	}
+
+	// The TV games' buttons under a screen's Canvas, which the scene wires to the screen's OnUITVGamePress with the TV's index.
+	private static void BuildTVButtons(GameObject screen, GameObject canvas, Func<int, string> name, int first, int last)
+	{
+		for (int i = first; i <= last; i++)
+		{
+			int index = i;
+			Add(canvas, name(i), typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(() => screen.SendMessage("OnUITVGamePress", index));
+		}
 	}
 
 	// The bird game (Screen40): the bird, the five level lights, and the five levels with the parts each level finds by name
@@ -177,12 +290,9 @@ public static class GameHost
 		}
 	}
 
-	// The numbers game (Screen41): the battery slot, the close mark, the battery, the target text and the 4x4 board of cubes.
+	// The numbers game (Screen41): the target text and the 4x4 board of cubes.
 	private static void BuildNumbersGame(GameObject canvas)
 	{
-		Add(canvas, "UI_41Battery", typeof(Image));
-		Add(canvas, "UI_41Close", typeof(Image));
-		Add(canvas, "DT_41BatteryImage", typeof(Image));
 		Add(canvas, "DT_41TargetText", typeof(Text));
 		GameObject board = Add(canvas, "DT_41Cubes");
 		for (int i = 1; i <= 16; i++)

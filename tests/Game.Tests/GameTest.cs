@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using UnityEngine.UI;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -63,16 +62,6 @@ public abstract class GameTest : IDisposable
 		Screens.SetScreen(screenIndex);
 		EngineHost.Run(4f);
 		Assert.Equal(screenIndex, Screens.currentScreen);
-	}
-
-	// UI children under a screen's Canvas, as its scene holds them (names starting with "UI" are the clickable marks).
-	protected static void CanvasHolds(GameObject screen, params string[] names)
-	{
-		GameObject canvas = screen.transform.Find("Canvas").gameObject;
-		foreach (string name in names)
-		{
-			GameHost.Add(canvas, name, typeof(Image));
-		}
 	}
 
 	// The object of that name in a hierarchy, active or not (null when there is none).

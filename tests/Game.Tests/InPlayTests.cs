@@ -102,7 +102,7 @@ public class InPlayTests : GameTest
 	[Fact]
 	public void HintArrowWaitsItsEnableTimeInTheMatchingStateThenShowsAndHidesOnAStateChange()
 	{
-		ContinueAt(2, screen => CanvasHolds(screen, "UIFlowerImage", "UIRedBallImage", "UIOutImage", "UIWomanImage"));
+		ContinueAt(2);
 		HintArrowScript arrow = GameObject.Find("HintArrowRounded").GetComponentInChildren<HintArrowScript>();
 		Click("UIFlowerImage", 1.1f); // the red light's state: its hint waits
 		Assert.False(arrow.IsShown());
@@ -178,7 +178,7 @@ public class InPlayTests : GameTest
 	[Fact]
 	public void ScreenFinishSavesTheNextScreenThePlayTimeAndTheFirstTimeFlowMarksAndShowsTheCheckpoint()
 	{
-		ContinueAt(2, screen => CanvasHolds(screen, "UIFlowerImage", "UIRedBallImage", "UIOutImage", "UIWomanImage"));
+		ContinueAt(2);
 		Click("UIFlowerImage", 1.1f);
 		Click("UIRedBallImage", 1.1f);
 		Click("UIWomanImage", 1.1f);
@@ -230,7 +230,7 @@ public class InPlayTests : GameTest
 	[Fact]
 	public void ToBeContinuedAtTheGamesEndIsOpenUntilItsMainMenuButtonTakesThePlayerBack()
 	{
-		ContinueAt(50, screen => CanvasHolds(screen, "UI_49Elevator", "UI_49HeroIdle2"));
+		ContinueAt(50);
 		Click("UI_49Elevator", 1.1f);
 		Click("UI_49HeroIdle2", 1.1f);
 		Click("UI_49Elevator", 3f);

@@ -9,51 +9,6 @@ using Xunit;
 // Scene7, the pipes: each room's exits lead to the screen its code names, entered from the side it sets.
 public class Screens16To26Tests : GameTest
 {
-	// The exit marks each pipes screen's scene holds under its Canvas.
-	private static readonly Dictionary<Type, string[]> Marks = new Dictionary<Type, string[]>
-	{
-		{ typeof(Screen15Manager), new[] { "UI_AD15GoDownImage", "UI_AL15GoLeftImage", "UI_AR15GoRightImage" } },
-		{ typeof(Screen16Manager), new[] { "UI_AU16GoUpImage", "UI_AL16GoLeftImage", "UI_AR16GoRightImage" } },
-		{ typeof(Screen17Manager), new[] { "UI_AR17GoRightImage" } },
-		{ typeof(Screen18Manager), new[] { "UI_AR18GoRightImage" } },
-		{ typeof(Screen19Manager), new[] { "UI_AL19GoLeftImage", "UI_AD19GoDownImage", "UI_AR19GoRightImage" } },
-		{ typeof(Screen20Manager), new[] { "UI_AL20GoLeftImage", "UI_AR20GoRightImage" } },
-		{ typeof(Screen21Manager), new[] { "UI_AL21GoLeftImage", "UI_AD21GoDownImage" } },
-		{ typeof(Screen22Manager), new[] { "UI_AD22GoDownImage", "UI_AU22GoUpImage" } },
-		{ typeof(Screen23Manager), new[] { "UI_AD23GoDownImage", "UI_AU23GoUpImage" } },
-		{ typeof(Screen24Manager), new[] { "UI_AL24GoLeftImage", "UI_AU24GoUpImage" } },
-		{ typeof(Screen25Manager), new[] { "UI_AL25GoLeftImage", "UI_AR25GoRightImage" } },
-		{ typeof(Screen26Manager), new[] { "UI26ToiletPaper", "UI_AR26ExitRight" } },
-	};
-
-	// Continue at a pipes screen; each scene loaded on the way holds its screens' marks.
-	private void ContinueInPipes(int screenIndex)
-	{
-		bool otherScenesHoldMarks = false;
-		ContinueAt(screenIndex, _ =>
-		{
-			HoldMarks(SceneManager.GetActiveScene());
-			if (!otherScenesHoldMarks)
-			{
-				otherScenesHoldMarks = true;
-				SceneManager.sceneLoaded += (scene, mode) =>
-				{
-					if (Array.IndexOf(GameHost.Scenes[scene.name], GameHost.ScreenAt(screenIndex)) < 0)
-						HoldMarks(scene);
-				};
-			}
-		});
-	}
-
-	private void HoldMarks(Scene scene)
-	{
-		foreach (Type script in GameHost.Scenes[scene.name])
-		{
-			if (Marks.ContainsKey(script))
-				CanvasHolds(ScreenRoots[script], Marks[script]);
-		}
-	}
-
 	private static string Playing(string hero)
 	{
 		return GameObject.Find(hero).GetComponent<GAFBakedMovieClip>().currentSequence.name;
@@ -67,7 +22,7 @@ public class Screens16To26Tests : GameTest
 		Assert.True(ScreenRoots[script].activeSelf);
 		Assert.Equal(sequence, Playing(hero));
 		EngineHost.Run(1.1f);
-		foreach (string mark in Marks[script])
+		foreach (string mark in GameHost.Marks[script])
 		{
 			Assert.Equal(mark != "UI26ToiletPaper" || !Game.screen9State.TookToiletPaper, FindIn(ScreenRoots[script], mark).activeSelf);
 		}
@@ -100,7 +55,7 @@ public class Screens16To26Tests : GameTest
 	[Fact]
 	public void Screen16LeadsUpToScreen19LeftToScreen17AndRightToScreen15FromEachSide()
 	{
-		ContinueInPipes(17);
+		ContinueAt(17);
 		WalksIn(17, typeof(Screen16Manager), "hero16b_baked", "p9_in_p10");
 		Exits("UI_AU16GoUpImage", "hero16b_baked", "p9_idle1_to_p12");
 		Assert.Equal(GameManager.Screen19State.EnterFromEnum.Bottom, Game.screen19State.EnterFrom);
@@ -129,7 +84,7 @@ public class Screens16To26Tests : GameTest
 	[Fact]
 	public void PipesPictureHintIsTheMazeMapOrTheWayToTheWheelWhileTheWheelIsCarried()
 	{
-		ContinueInPipes(17);
+		ContinueAt(17);
 		WalksIn(17, typeof(Screen16Manager), "hero16b_baked", "p9_in_p10");
 		Game.playerData.payment.picHintCount = 2;
 		PicHintShows(HintsManager.SCREENX__MAZE_MAP);
@@ -142,7 +97,7 @@ public class Screens16To26Tests : GameTest
 	[Fact]
 	public void Screen17IsADeadEndThatTurnsBackToScreen16()
 	{
-		ContinueInPipes(18);
+		ContinueAt(18);
 		WalksIn(18, typeof(Screen17Manager), "hero17_baked", "p10_in");
 		Exits("UI_AR17GoRightImage", "hero17_baked", "turn_back");
 		Assert.Equal(GameManager.Screen16State.EnterFromEnum.Left, Game.screen16State.EnterFrom);
@@ -154,7 +109,7 @@ public class Screens16To26Tests : GameTest
 	[Fact]
 	public void Screen18IsADeadEndThatTurnsBackToScreen19()
 	{
-		ContinueInPipes(19);
+		ContinueAt(19);
 		WalksIn(19, typeof(Screen18Manager), "hero18_baked", "p11_in");
 		Exits("UI_AR18GoRightImage", "hero18_baked", "turn_back");
 		Assert.Equal(GameManager.Screen19State.EnterFromEnum.Left, Game.screen19State.EnterFrom);
@@ -166,7 +121,7 @@ public class Screens16To26Tests : GameTest
 	[Fact]
 	public void Screen19LeadsRightToScreen20LeftToScreen18AndDownToScreen16FromEachSide()
 	{
-		ContinueInPipes(20);
+		ContinueAt(20);
 		WalksIn(20, typeof(Screen19Manager), "hero19_baked", "p12_in_left");
 		Exits("UI_AR19GoRightImage", "hero19_baked", "p12_left_out");
 		Assert.Equal(GameManager.Screen20State.EnterFromEnum.Left, Game.screen20State.EnterFrom);
@@ -201,7 +156,7 @@ public class Screens16To26Tests : GameTest
 	[Fact]
 	public void Screen20LeadsRightToScreen21AndLeftToScreen19FromEachSide()
 	{
-		ContinueInPipes(21);
+		ContinueAt(21);
 		WalksIn(21, typeof(Screen20Manager), "hero20a_baked", "p4_in_2");
 		Exits("UI_AR20GoRightImage", "hero20a_baked", "walk_to_out2");
 		Assert.Equal(GameManager.Screen21State.EnterFromEnum.Left, Game.screen21State.EnterFrom);
@@ -225,7 +180,7 @@ public class Screens16To26Tests : GameTest
 	[Fact]
 	public void Screen21LeadsDownToScreen22AndLeftToScreen20FromEachSide()
 	{
-		ContinueInPipes(22);
+		ContinueAt(22);
 		WalksIn(22, typeof(Screen21Manager), "hero21_baked", "p14_in_left");
 		Exits("UI_AD21GoDownImage", "hero21_baked", "p14_left_to_p7");
 		Assert.Equal(GameManager.Screen22State.EnterFromEnum.Top, Game.screen22State.EnterFrom);
@@ -249,7 +204,7 @@ public class Screens16To26Tests : GameTest
 	[Fact]
 	public void Screen22LeadsDownToScreen23AndUpToScreen21FromEachSide()
 	{
-		ContinueInPipes(23);
+		ContinueAt(23);
 		WalksIn(23, typeof(Screen22Manager), "hero14_baked", "p6_in_p7B");
 		Exits("UI_AD22GoDownImage", "hero14_baked", "p6_to_p15");
 		Assert.Equal(GameManager.Screen23State.EnterFromEnum.Top, Game.screen23State.EnterFrom);
@@ -268,7 +223,7 @@ public class Screens16To26Tests : GameTest
 	[Fact]
 	public void Screen23LeadsDownToScreen24AndUpToScreen22FromEachSide()
 	{
-		ContinueInPipes(24);
+		ContinueAt(24);
 		WalksIn(24, typeof(Screen23Manager), "hero13_baked", "p6_in_p7B");
 		Exits("UI_AD23GoDownImage", "hero13_baked", "p6_to_p15");
 		Assert.Equal(GameManager.Screen24State.EnterFromEnum.Top, Game.screen24State.EnterFrom);
@@ -287,7 +242,7 @@ public class Screens16To26Tests : GameTest
 	[Fact]
 	public void Screen24LeadsLeftToScreen25AndUpToScreen23FromEachSide()
 	{
-		ContinueInPipes(25);
+		ContinueAt(25);
 		WalksIn(25, typeof(Screen24Manager), "hero24_baked", "p15_in_p6");
 		Exits("UI_AL24GoLeftImage", "hero24_baked", "p15_idle2_to_16");
 		Assert.Equal(GameManager.Screen25State.EnterFromEnum.Right, Game.screen25State.EnterFrom);
@@ -311,7 +266,7 @@ public class Screens16To26Tests : GameTest
 	[Fact]
 	public void Screen25LeadsLeftToScreen26SavingItOnlyTheFirstTimeAndRightToScreen24()
 	{
-		ContinueInPipes(26);
+		ContinueAt(26);
 		WalksIn(26, typeof(Screen25Manager), "hero25_baked", "p4_in_2");
 		Exits("UI_AL25GoLeftImage", "hero25_baked", "turn_back2");
 		Assert.Equal(27, SavedData().general.lastScreenPlayed);
@@ -337,7 +292,7 @@ public class Screens16To26Tests : GameTest
 	[Fact]
 	public void Screen26GivesTheToiletPaperOnceAndLeadsRightToScreen25()
 	{
-		ContinueInPipes(27);
+		ContinueAt(27);
 		GameObject paper = GameObject.Find("toilet_paper9");
 		WalksIn(27, typeof(Screen26Manager), "hero9_baked", "toliet_in");
 		Assert.True(paper.activeSelf);

@@ -8,8 +8,10 @@ public class Screens1To8Tests : GameTest
 	[Fact]
 	public void Screen1GoesFromTheFlowerThroughTheRedLightToItsFinishOnItsSequencesEnds()
 	{
-		ContinueAt(2, screen => CanvasHolds(screen, "UIFlowerImage", "UIRedBallImage", "UIOutImage", "UIWomanImage"));
+		ContinueAt(2);
 		GAF.Core.GAFBakedMovieClip man = GameObject.Find("man_desk").GetComponent<GAF.Core.GAFBakedMovieClip>();
+		Assert.Equal("heroIdle1", man.currentSequence.name);
+		Click("UIWomanImage"); // hidden until the red light is gone
 		Assert.Equal("heroIdle1", man.currentSequence.name);
 
 		Click("UIFlowerImage");
@@ -32,7 +34,7 @@ public class Screens1To8Tests : GameTest
 	[Fact]
 	public void Screen2GoesFromTheRedLightThroughTheHintTutorialAndTheCupOfWaterToItsFinish()
 	{
-		ContinueAt(3); // the host builds Screen2's marks
+		ContinueAt(3);
 		Click("UIPressRedLightImage", 2.1f);
 		Assert.Equal("idle1", Clip("water2a_baked").currentSequence.name);
 		Assert.True(SavedData().general.hintTutorialShowed);
@@ -62,8 +64,7 @@ public class Screens1To8Tests : GameTest
 	[Fact]
 	public void Screen3GoesFromThePinyataAndTheBroomThroughTheHammerAndTheBossToItsFinish()
 	{
-		ContinueAt(4, screen => CanvasHolds(screen, "UIPinyataPositionImage", "UI_ARGoRightPositionImage", "UISwitchPositionImage", "UIBroomPositionImage", "UIMachinePositionImage",
-			"UIMachineRightPositionImage", "UIToolPositionImage", "UI_ARExitPositionImage", "UI_ALGoLeftPositionImage", "UITakeToyPositionImage"));
+		ContinueAt(4);
 		ScreenRoots[typeof(Screen3Manager)].SendMessage("OnStartAnimationFinished"); // the walk-in animation's event
 		EngineHost.Run(1.1f);
 		Click("UIPinyataPositionImage", 2.1f);
@@ -111,8 +112,7 @@ public class Screens1To8Tests : GameTest
 	[Fact]
 	public void Screen4GoesFromTheStairsAndTheElevatorThroughTheSymbolsLockToItsFinish()
 	{
-		ContinueAt(5, screen => CanvasHolds(screen, "UIGoToStairsLeftPositionImage", "UIStairsPositionImage", "UIElevatorPositionImage", "UIElevatorOutPositionImage", "UIElevatorGamePositionImage",
-			"NM_GameButton0Image", "NM_GameButton1Image", "NM_GameButton2Image", "NM_GameButton3Image", "NM_GameButton4Image", "NM_GameButtonCloseImage"));
+		ContinueAt(5);
 		Screen4Manager screen = ScreenRoots[typeof(Screen4Manager)].GetComponent<Screen4Manager>();
 		Click("UIGoToStairsLeftPositionImage", 2.1f);
 		Click("UIElevatorPositionImage", 1.1f);
@@ -146,15 +146,7 @@ public class Screens1To8Tests : GameTest
 	[Fact]
 	public void Screen5GoesFromTheLightThroughThePictureTheSafeTheFireCoffeeAndTheFlyToTheLeftRoom()
 	{
-		ContinueAt(6, screen =>
-		{
-			CanvasHolds(screen, "UILightImage", "UIFlyPositionImage", "UIPictureGamePositionImage", "UIPicCodePositionImage", "UICoffeePositionImage",
-				"UIPepperPositionImage", "UITakeFireFromSafeImage", "UICoffeeFireImage", "UICoffeeLoveImage", "UICoffeeTakeCupImage", "UIFlyGamePositionImage",
-				"UI_ALGoLeftScreenImage", "NM_GameButton0Image", "NM_GameButton1Image", "NM_GameButton2Image", "NM_GameButton3Image", "NM_GameButton4Image",
-				"NM_GameButton5Image", "NM_GameButtonCloseImage", "NM_PictureCloseImage", "NM_SafeCloseImage");
-			GAF.Core.GAFBakedMovieClip fly = GameHost.Add(screen, "fly5_baked", typeof(GAF.Core.GAFBakedMovieClip)).GetComponent<GAF.Core.GAFBakedMovieClip>();
-			fly.setSequence("fly"); // the fly game's fly circles all along
-		});
+		ContinueAt(6);
 		GameObject screen5 = ScreenRoots[typeof(Screen5Manager)];
 		Screen5Manager screen = screen5.GetComponent<Screen5Manager>();
 		Assert.Equal(HintsManager.SCREEN5__TAKE_LIGHT, screen.GetPicHintIndex(false));
@@ -231,14 +223,7 @@ public class Screens1To8Tests : GameTest
 	[Fact]
 	public void Screen6GoesFromTheWormAndTheBookThroughTheFanTheLoveCoffeeAndTheBoardToThePartyAndItsFinish()
 	{
-		ContinueAt(6, screen5 =>
-		{
-			GameObject screen = ScreenRoots[typeof(Screen6Manager)];
-			CanvasHolds(screen, "UIWormImage", "UIBookImage", "UIFanImage", "UIDeskRightImage", "UIDeskCenterImage", "UIDeskLeftImage", "UILightPositionImage",
-				"UI_ARGoToRightScreenImage", "UIPigCoffeeImage", "UIBackFromUnder", "UIBirdHeadPositinImage", "UIPenPositionImage", "UILeafPositionImage",
-				"UIExitFanImage", "UIBunnyImage", "UICandyImage", "UIPineappleCupImage", "UIBoardImage", "UI_ALExitLeftImage");
-			CanvasHolds(screen5, "UICoffeePositionImage", "UICoffeeLoveImage", "UICoffeeTakeCupImage", "UI_ALGoLeftScreenImage");
-		});
+		ContinueAt(6);
 		Click("UI_ALGoLeftScreenImage", 3f);
 		Assert.Equal(7, Screens.currentScreen);
 		ItemsManager.Instance.AddItem(ItemsManager.GAME_ITEMS.S5_LightBolb); // what the right room gives
@@ -331,7 +316,7 @@ public class Screens1To8Tests : GameTest
 	[Fact]
 	public void Screen7ShowsTheUnpaidChapter2PopupWhoseFailedPurchaseLeadsToTheMainMenu()
 	{
-		ContinueAt(8, screen => CanvasHolds(screen, "UIDoorRightImage", "UIDoorLeftImage", "UIDoorOOOImage", "UI_ALExitLeftImage", "UIScrewDriverImage"));
+		ContinueAt(8);
 		GameObject popup = GameObject.Find("BuyMoreContentCanvas(Clone)");
 		Assert.Equal(BuyMoreContentCanvasScript.ChapterTypeEnum.Chapter2, popup.GetComponent<BuyMoreContentCanvasScript>().mChapter);
 		Assert.False(Canvas(typeof(Screen7Manager), "UIDoorRightImage").activeSelf); // the room waits behind the popup
@@ -349,7 +334,7 @@ public class Screens1To8Tests : GameTest
 	[Fact]
 	public void Screen7BehindTheChapter2PurchaseGoesThroughTheDoorsTheScrewdriverAndTheRiddlesToThePipeRoom()
 	{
-		ContinueAt(8, screen => CanvasHolds(screen, "UIDoorRightImage", "UIDoorLeftImage", "UIDoorOOOImage", "UI_ALExitLeftImage", "UIScrewDriverImage"));
+		ContinueAt(8);
 		UnityEngine.Purchasing.StandInStore.ApproveNextPurchase(Constants.IAP_GAME_PART_2a);
 		GameObject popup = GameObject.Find("BuyMoreContentCanvas(Clone)");
 		popup.SendMessage("OnPopinAnimationFinished");
@@ -413,7 +398,7 @@ public class Screens1To8Tests : GameTest
 	[Fact]
 	public void Screen8GoesFromTheWaterPipeThroughTheHatchAndTheTunnelToItsFinish()
 	{
-		ContinueAt(9, screen => CanvasHolds(screen, "UIOpenImage", "UIWaterPipeImage", "UI_ARExitRightImage"));
+		ContinueAt(9);
 		Assert.Equal("open_enter", Clip("red8_baked").currentSequence.name); // the red light waits by the hatch
 		Assert.False(Game.screen8State.FirstTimeOnScreen);
 		Click("UIWaterPipeImage", 1.1f);

@@ -13,11 +13,7 @@ public class Screens27To34Tests : GameTest
 	[Fact]
 	public void Screen27TheOwlKeepsTheCoinUntilItIsOnTheGroundThenTheThirdCoinAsksForARating()
 	{
-		ContinueAt(28, screen =>
-		{
-			CanvasHolds(screen, "UI27OwlImage", "UI27CoinImage", "UI_AL27GoLeftImage");
-			CanvasHolds(ScreenRoots[typeof(Screen28Manager)], "UI_AR28GoRightImage");
-		});
+		ContinueAt(28);
 		List<(bool, int, bool)> finishes = Finishes(typeof(Screen27Manager));
 		GAFBakedMovieClip hero = Clip("hero27_baked");
 		Assert.False(Game.screen27State.firstTimeOnScreen);
@@ -59,8 +55,6 @@ public class Screens27To34Tests : GameTest
 	{
 		ContinueAt(29, screen =>
 		{
-			CanvasHolds(screen, "UI_AL28GoLeftImage", "UI_AR28GoRightImage", "UI28TVImage", "UI28StringImage", "UI28SwingImage", "UI28SpoonImage");
-			CanvasHolds(ScreenRoots[typeof(Screen27Manager)], "UI27OwlImage", "UI_AL27GoLeftImage");
 			Game.screen27State.firstTimeOnScreen = false;
 		});
 		List<(bool, int, bool)> finishes = Finishes(typeof(Screen28Manager));
@@ -141,7 +135,7 @@ public class Screens27To34Tests : GameTest
 	[Fact]
 	public void Screen29TheTreeOpensTheLightsGameClosedItKeepsItsLevelSolvedItGivesTheOwl()
 	{
-		ContinueAt(30, screen => CanvasHolds(screen, "UI_AL29GoLeftImage", "UI_AR29GoRightImage", "UI29TreeImage"));
+		ContinueAt(30);
 		List<(bool, int, bool)> finishes = Finishes(typeof(Screen29Manager));
 		Screen29Manager screen29 = ScreenRoots[typeof(Screen29Manager)].GetComponent<Screen29Manager>();
 		GAFBakedMovieClip hero = Clip("hero29a_baked");
@@ -185,7 +179,6 @@ public class Screens27To34Tests : GameTest
 	{
 		ContinueAt(30, screen =>
 		{
-			CanvasHolds(screen, "UI29TreeImage");
 			Game.screen29State.treeGameLevel = 1; // the second level: a loop whose first cube is lit twice
 		});
 		ClickPlays("UI29TreeImage", Clip("hero29a_baked"), "game_start");
@@ -227,8 +220,7 @@ public class Screens27To34Tests : GameTest
 	[Fact]
 	public void Screen30TheManCaughtInTimeDropsTheRemote()
 	{
-		ContinueAt(31, screen => CanvasHolds(screen, "UI_AL30GoLeftImage", "UI_AR30GoRightImage", "UI30RemoteImage",
-			"NUI30UIManPresss1", "NUI30UIManPresss2", "NUI30UIManPresss3", "NUI30UIManPresss4", "NUI30UIManPresss5", "NUI30UIManPresss6"));
+		ContinueAt(31);
 		List<(bool, int, bool)> finishes = Finishes(typeof(Screen30Manager));
 		GAFBakedMovieClip man = Clip("man30a_baked");
 
@@ -279,7 +271,6 @@ public class Screens27To34Tests : GameTest
 	{
 		ContinueAt(32, screen =>
 		{
-			CanvasHolds(screen, "UI_AL31GoLeftImage", "UI_AR31GoRightImage", "UI31CoinImage", "UI31ScissorsImage", "UI31DigImage");
 			Game.screen28State.tvWasOn = true; // the TV showed where to dig
 			ItemsManager.Instance.AddItem(Items.S27_Coin);
 			ItemsManager.Instance.AddItem(Items.S30_Remote);
@@ -314,7 +305,7 @@ public class Screens27To34Tests : GameTest
 	[Fact]
 	public void Screen32TheBossPlaysForTheThreeCoinsAgainAfterEachLostGameAndTheWonGameSavesTheWayOut()
 	{
-		ContinueAt(33, screen => CanvasHolds(screen, "UI_AR32GoRightImage", "UI_AL32GoLeftImage", "UI32GameImage"));
+		ContinueAt(33);
 		List<(bool, int, bool)> finishes = Finishes(typeof(Screen32Manager));
 		GAFBakedMovieClip hero = Clip("hero32_baked");
 		GAFBakedMovieClip game = Clip("game32_baked");
@@ -458,7 +449,7 @@ public class Screens27To34Tests : GameTest
 	[Fact]
 	public void Screen33RedGoesOutThenTheHeroLeavesToScreen34()
 	{
-		ContinueAt(34, screen => CanvasHolds(screen, "UI_AL33GoLeftImage"));
+		ContinueAt(34);
 		List<(bool, int, bool)> finishes = Finishes(typeof(Screen33Manager));
 		Assert.Equal("red_out", Clip("red33_baked").currentSequence.name);
 
@@ -472,7 +463,7 @@ public class Screens27To34Tests : GameTest
 	[Fact]
 	public void Screen34TheFlowerFromTheCliffEndsTheChapterAfterTheRatingPopupCloses()
 	{
-		ContinueAt(35, screen => CanvasHolds(screen, "UI34FlowerImage"));
+		ContinueAt(35);
 		List<(bool, int, bool)> finishes = Finishes(typeof(Screen34Manager));
 		GAFBakedMovieClip hero = Clip("hero34_baked");
 		Assert.Equal("red_flower", Clip("red34_baked").currentSequence.name);

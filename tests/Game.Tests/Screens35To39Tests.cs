@@ -12,13 +12,7 @@ public class Screens35To39Tests : GameTest
 	[Fact]
 	public void Screen35TheCableLightsTheMemoryGameSixMissesDealAgainAndTheWonGameShowsItsSolutionThenTheHeroGoesLeft()
 	{
-		ContinueAt(36, screen =>
-		{
-			if (screen == null) return;
-			CanvasHolds(screen, "UI_35CableImage", "UI_35GoWaterImage", "UI_35FishermanImage", "UI_35Idle1Image", "UI_35Idle2Image",
-				"UI_AL35OutLeftImage", "UI_AL35OutLeftAfterWinGameImage", "UI_35ConnectCableImage", "UI_35FishImage");
-			TVButtons(screen, i => "DT_ns35_TV" + (i + 1) + "Image", 0, 15);
-		});
+		ContinueAt(36);
 		GAFBakedMovieClip hero = Clip("hero35_baked");
 		Assert.Equal("idle1", hero.currentSequence.name);
 		Assert.False(Game.screen35State.firstTimeOnScreen);
@@ -104,7 +98,6 @@ public class Screens35To39Tests : GameTest
 		ContinueAt(36, screen =>
 		{
 			if (screen == null) return;
-			CanvasHolds(screen, "UI_35GoWaterImage", "UI_35Idle1Image", "UI_35Idle2Image");
 			Game.screen35State.enterFrom = GameManager.Screen35State.EnterFromEnum.Left;
 			Game.screen35State.tookCable = true;
 			Game.screen35State.cableIsConnected = true;
@@ -151,8 +144,6 @@ public class Screens35To39Tests : GameTest
 		ContinueAt(37, screen =>
 		{
 			if (screen == null) return;
-			CanvasHolds(screen, Screen36Marks);
-			TVButtons(screen, i => "DT_ns36TV" + i + "Image", 0, 5);
 			Game.playerData.configuration.simonGameNumOfLevels = 3;
 		});
 		GAFBakedMovieClip hero = Clip("hero36e_baked");
@@ -212,7 +203,6 @@ public class Screens35To39Tests : GameTest
 		ContinueAt(37, screen =>
 		{
 			if (screen == null) return;
-			CanvasHolds(screen, Screen36Marks);
 			Game.screen36State.firstTimeOnScreen = false;
 			Game.screen36State.cableIsConnected = true;
 			Game.screen36State.wonSimonGame = true;
@@ -292,12 +282,7 @@ public class Screens35To39Tests : GameTest
 	[Fact]
 	public void Screen37TheCableAndTheAntennaLetTheHeroPushTheTVTheFishermanGivesTheMaskTheEyeGoesThroughThePipeAndTheGuitarEndsChapter2()
 	{
-		ContinueAt(38, screen =>
-		{
-			if (screen == null) return;
-			CanvasHolds(screen, "UI_37BirdmanImage", "UI_37FishermanImage", "UI_37AntenaImage", "UI_AR37ExitRightImage", "UI_37PipeImage", "UI_37CableImage", "UI_37TVImage");
-			CanvasHolds(ScreenRoots[typeof(Screen39Manager)], "UI_39Eye");
-		});
+		ContinueAt(38);
 		GAFBakedMovieClip hero = Clip("hero37a_baked"), tv = Clip("tv37b_baked");
 		Assert.Equal("idle", hero.currentSequence.name); // the birdman's opening, then in from the right
 		Assert.Equal(HintsManager.SCREEN_37_CONNECT_CABLE, Screen<Screen37Manager>().GetPicHintIndex(false));
@@ -377,11 +362,7 @@ public class Screens35To39Tests : GameTest
 	[Fact]
 	public void Screen38TheHookGivesTheTapeHooksTheAnchorAndWithTheWormCatchesTheFishWhoseTVOnTheButtonKeepsTheDoorOpenToTheCave()
 	{
-		ContinueAt(39, screen =>
-		{
-			if (screen == null) return;
-			CanvasHolds(screen, Screen38Marks);
-		});
+		ContinueAt(39);
 		GAFBakedMovieClip hero = Clip("hero38c_baked");
 		Assert.Equal("idle", hero.currentSequence.name);
 		Assert.Equal(HintsManager.SCREEN_38_CONNECT_HOOK, Screen<Screen38Manager>().GetPicHintIndex(false));
@@ -431,12 +412,7 @@ public class Screens35To39Tests : GameTest
 	[Fact]
 	public void Screen38TheLeftButtonStartsFourPicturePairRiddlesAWrongPairStartsThemOverTheWinShowsTheSolutionThenTheHeroGoesUp()
 	{
-		ContinueAt(39, screen =>
-		{
-			if (screen == null) return;
-			CanvasHolds(screen, Screen38Marks);
-			TVButtons(screen, i => "DT_ns38_TV" + (i + 1) + "Image", 2, 7);
-		});
+		ContinueAt(39);
 		Click("UI_38LeftButtonImage", 1.1f);
 		Assert.False(Mark("UI_38LeftButtonImage").activeSelf);
 		RiddleReady();
@@ -484,8 +460,6 @@ public class Screens35To39Tests : GameTest
 		ContinueAt(40, screen =>
 		{
 			if (screen == null) return;
-			CanvasHolds(screen, "UI_39GoInCaveImage", "UI_39RightCableImage", "UI_39OutRight", "UI_39IdleRightImage", "UI_39GuitarImage", "UI_39LeftCableImage", "UI_39GuitarUpImage", "UI_39Eye");
-			CanvasHolds(ScreenRoots[typeof(Screen38Manager)], Screen38Marks);
 			Game.screen38State.firstTimeOnScreen = false;
 			Game.screen38State.tookTape = true;
 			Game.screen38State.TVState = GameManager.Screen38State.TVStateEnum.OnButton; // the door stays open
@@ -536,16 +510,6 @@ public class Screens35To39Tests : GameTest
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
-	// The TVs' buttons under the screen's Canvas, each wired to the screen's OnUITVGamePress with its TV's index.
-	private static void TVButtons(GameObject screen, Func<int, string> name, int first, int last)
-	{
-		GameObject canvas = screen.transform.Find("Canvas").gameObject;
-		for (int i = first; i <= last; i++)
-		{
-			int index = i;
-			GameHost.Add(canvas, name(i), typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(() => screen.SendMessage("OnUITVGamePress", index));
-		}
-	}
 
 	private void TV(int index)
 	{
@@ -558,8 +522,6 @@ public class Screens35To39Tests : GameTest
 		return Hidden<int[]>(Screen<Screen35Manager>(), "mTVGameCards");
 	}
 
-	private static readonly string[] Screen36Marks = { "UI_36TV", "UI_36Phone", "UI_36IdleLeft", "UI_AL36GoOutLeft", "UI_AR36GoOutRight", "UI_36Cable", "UI_36Eye",
-		"UI_36Worm", "UI_36Crab", "UI_36Shark", "UI_36FishTank", "DT_36Fish1", "DT_36Fish2", "DT_36Fish3", "UI_36IdleRight" };
 
 	private void SimonReady()
 	{
@@ -622,8 +584,6 @@ public class Screens35To39Tests : GameTest
 		Assert.Null(UnityEngine.Object.FindObjectOfType<PhoneGameScript>());
 	}
 
-	private static readonly string[] Screen38Marks = { "UI_38FishImage", "UI_38HookImage", "UI_38AnchoreImage", "UI_38ButtonImage", "UI_38DoorImage",
-		"UI_38HeroFirstPlaceImage", "UI_38TVOnFloor", "UI_38TopImage", "UI_38LeftButtonImage" };
 
 	private void RiddleReady()
 	{

@@ -32,18 +32,15 @@ public class Screens40To49Tests : GameTest
 		return GameObject.Find(clip).GetComponent<GAFBakedMovieClip>().currentSequence.name;
 	}
 
-	// The target screen's scene as the game loads it: its marks under the Canvas at each load (the harness also calls
-	// back, with the destroyed root, at other scenes' loads), and the story so far (states, items) once, before it starts.
-	private static Action<GameObject> Scene(string[] marks, Action story = null)
+	// The story so far (states, items), told once before the target screen starts (the harness calls back at each load of its scene).
+	private static Action<GameObject> Story(Action story)
 	{
 		bool told = false;
 		return screen =>
 		{
-			if (!told && story != null)
+			if (!told)
 				story();
 			told = true;
-			if (screen != null)
-				CanvasHolds(screen, marks);
 		};
 	}
 
@@ -56,7 +53,7 @@ public class Screens40To49Tests : GameTest
 	[Fact]
 	public void Screen41TakesTheBatterySolvesEachLevelByItsChainOfCubesAndReturnsToScreen43Won()
 	{
-		ContinueAt(42, Scene(new string[0], () => Singleton<ItemsManager>.Instance.AddItem(ItemsManager.GAME_ITEMS.S43_Battery)));
+		ContinueAt(42, Story(() => Singleton<ItemsManager>.Instance.AddItem(ItemsManager.GAME_ITEMS.S43_Battery)));
 		Assert.False(Cube(1).GetComponent<Image>().enabled);
 		Click("UI_41Battery", 1.1f);
 		Assert.False(Singleton<ItemsManager>.Instance.HaveItem(ItemsManager.GAME_ITEMS.S43_Battery));
@@ -125,7 +122,7 @@ public class Screens40To49Tests : GameTest
 	[Fact]
 	public void Screen48WaitsForTheHugThenGoesOnToScreen49()
 	{
-		ContinueAt(49, Scene(new[] { "UI_48Hug" }));
+		ContinueAt(49);
 		Assert.Equal("finish_idle", Playing("hero45d_baked"));
 		Assert.True(Mark("UI_48Hug").activeSelf);
 		Click("UI_48Hug");
@@ -140,7 +137,7 @@ public class Screens40To49Tests : GameTest
 	[Fact]
 	public void Screen49PicksTheFlowerEntersTheElevatorAndEndsAtTheToBeContinuedPopup()
 	{
-		ContinueAt(50, Scene(new[] { "UI_49Elevator", "UI_49HeroIdle2" }));
+		ContinueAt(50);
 		Assert.Equal("idle1", Playing("cactus_end_49_baked"));
 		Assert.False(Mark("UI_49HeroIdle2").activeSelf);
 		Click("UI_49Elevator", 1.1f);
@@ -167,12 +164,7 @@ public class Screens40To49Tests : GameTest
 	[Fact]
 	public void Screen42LosesWhenBossesOutnumberHeroesRestartsAndIsWonByTheElevenCrossings()
 	{
-		List<string> marks = new List<string> { "UI_42BoatLeftSeat1Image", "UI_42BoatLeftSeat2Image", "UI_42BoatRightSeat1Image", "UI_42BoatRightSeat2Image" };
-		foreach (string side in new[] { "Right", "Left" })
-			foreach (string one in new[] { "Hero", "Boss" })
-				for (int i = 1; i <= 3; i++)
-					marks.Add("UI_42" + side + one + i + "Image");
-		ContinueAt(43, Scene(marks.ToArray()));
+		ContinueAt(43);
 		RunUntil(() => Mark("UI_42RightHero1Image").activeSelf);
 		Assert.False(Mark("UI_42LeftHero1Image").activeSelf);
 
@@ -320,7 +312,7 @@ public class Screens40To49Tests : GameTest
 	[Fact]
 	public void Screen46TakesTheWheelPlantsTheStickCatchesTheBirdyAndPushesTheElephantToScreen44()
 	{
-		ContinueAt(47, Scene(new[] { "UI_46Elephant", "UI_46Wheel", "UI_46HeroIdle", "UI_46BirdIdle", "UI_46PollUp", "UI_46PollDown", "UI_46GoLeft" }, () =>
+		ContinueAt(47, Story(() =>
 		{
 			Singleton<ItemsManager>.Instance.AddItem(ItemsManager.GAME_ITEMS.S44_Stick);
 			Game.screen44State.firstTimeOnScreen = false;
@@ -363,8 +355,7 @@ public class Screens40To49Tests : GameTest
 	[Fact]
 	public void Screen47WinsTheMemoryGameAfterAMissTradesThroughTheMonkeysToTheBananaAndLeavesToScreen44()
 	{
-		ContinueAt(48, Scene(new[] { "UI_47Giraffe", "UI_47Armadila", "UI_47Ball", "UI_47Bottle", "UI_47MonkeyDriver", "UI_47BackFromMonkeyGame", "UI_47BackToMonkeyGame",
-			"UI_47ExitLeft", "UI_47Wheel", "UI_47Door1", "UI_47Door2", "UI_47Door3", "UI_47Door4", "UI_47Door5" }, () =>
+		ContinueAt(48, Story(() =>
 		{
 			Singleton<ItemsManager>.Instance.AddItem(ItemsManager.GAME_ITEMS.S44_Bill50);
 			Game.screen45State.cactus2HasFallen = true;
@@ -446,8 +437,7 @@ public class Screens40To49Tests : GameTest
 	[Fact]
 	public void Screen45PutsTheCactusToSleepFellsTheSecondAndPassesTheFunnyTestWithAllItsItemsToScreen48()
 	{
-		ContinueAt(46, Scene(new[] { "UI_AL45LeftArea", "UI_45Bird", "UI_45HeroRight", "UI_45Cactus1", "UI_45CactusSleep", "UI_45CactusBall1", "UI_45CactusBall2",
-			"UI_45Cactus2", "UI_AR45RightArea", "UI_45Boss", "UI_45BossTestFunny", "UI_45BossTestStrength", "UI_45BossTestBrain", "UI_AR45OutRight" }, () =>
+		ContinueAt(46, Story(() =>
 		{
 			foreach (ItemsManager.GAME_ITEMS item in new[] { ItemsManager.GAME_ITEMS.S47_Bottle, ItemsManager.GAME_ITEMS.S46_Bycicle, ItemsManager.GAME_ITEMS.S47_Banana, ItemsManager.GAME_ITEMS.S44_Ball, ItemsManager.GAME_ITEMS.S47_Ball })
 				Singleton<ItemsManager>.Instance.AddItem(item);
@@ -509,9 +499,7 @@ public class Screens40To49Tests : GameTest
 	[Fact]
 	public void Screen43IsBoughtThenTakesTheKeyAndTheBatteryAndEntersTheNumbersGameThroughThePoolDoor()
 	{
-		ContinueAt(44, Scene(new[] { "UI_43HeroIdleRight", "UI_43HeroIdleCenter", "UI_43HeroIdleLeft", "UI_43BirdIdleRight", "UI_43BirdIdleLeft", "UI_43Elephent",
-			"UI_43ElephentRodeo", "UI_43Horse", "UI_43Lizard", "UI_43HorseDance", "UI_43Key", "UI_43Pool", "UI_43Battery" },
-			() => Game.screen43State.horseIsClosed = true)); // the horse's dance, timed on the art's lengths, closed it earlier
+		ContinueAt(44, Story(() => Game.screen43State.horseIsClosed = true)); // the horse's dance, timed on the art's lengths, closed it earlier
 		BuyMoreContentCanvasScript popup = UnityEngine.Object.FindObjectOfType<BuyMoreContentCanvasScript>();
 		Assert.Equal(BuyMoreContentCanvasScript.ChapterTypeEnum.Chapter3, popup.mChapter);
 		Assert.False(Mark("UI_43Lizard").activeSelf);
@@ -554,16 +542,13 @@ public class Screens40To49Tests : GameTest
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
-	private static readonly string[] Screen44Marks = { "UI_44Stick", "UI_AR44ExitRight", "UI_AL44ExitLeft", "UI_CashMachine", "UI_BirdIdle", "UI_HeroIdle", "UI_Giraffe",
-		"UI_ArmadiloMoney", "UI_MachineHole", "UI_Elephant", "UI_HeoIdle5", "UI_BirdIdle5", "UI_Paper", "UI_Skull", "UI_44ArmadilAndGiraffe", "UI_44LeftArea", "UI_AL44ExitLeftStrong" };
-
 	// Screen44 (index 45), back from the won bird game: the bird comes out of the cash machine with its cover off, so the
 	// pipe can be pulled out and, on the elephant's nose, connected; the hero jumps on the elephant and, with the bird, jumps
 	// the flower out: on to Screen45, saved. The way left stays closed before.
 	[Fact]
 	public void Screen44PullsThePipeConnectsItToTheElephantAndJumpsTheFlowerOutToScreen45()
 	{
-		ContinueAt(45, Scene(Screen44Marks, () =>
+		ContinueAt(45, Story(() =>
 		{
 			Singleton<ItemsManager>.Instance.AddItem(ItemsManager.GAME_ITEMS.S46_Bird);
 			Game.screen44State.firstTimeOnScreen = false;
@@ -602,7 +587,7 @@ public class Screens40To49Tests : GameTest
 	[Fact]
 	public void Screen44SendsTheBirdIntoTheCashMachineToTheBirdGameWhoseCloseBringsItBackUnwon()
 	{
-		ContinueAt(45, Scene(Screen44Marks, () =>
+		ContinueAt(45, Story(() =>
 		{
 			Game.screen44State.firstTimeOnScreen = false;
 			Game.screen44State.enterFrom = GameManager.Screen44State.EnterFromEnum.RightTraffic1;

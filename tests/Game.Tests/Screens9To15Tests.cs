@@ -10,36 +10,10 @@ using Xunit;
 // Scene6, the pipes: rooms that lead to each other by their exits; each room is entered from the side its neighbour sets.
 public class Screens9To15Tests : GameTest
 {
-	// The marks each room holds under its Canvas: its ways out, shown while the hero waits there.
-	private static readonly Dictionary<Type, string[]> Marks = new Dictionary<Type, string[]>
-	{
-		{ typeof(Screen9Manager), new[] { "UI_AU9GoUpImage", "UI_AL9ExitLeft" } },
-		{ typeof(Screen10Manager), new[] { "UI_AL10GoLeftImage", "UI_AD10GoDownImage", "UI_AR10GoRightImage" } },
-		{ typeof(Screen11Manager), new[] { "UI_AL11GoLeftImage", "UI_AR11GoRightImage" } },
-		{ typeof(Screen12Manager), new[] { "UI_AL12GoLeftImage", "UI_AR12GoRightImage", "UI_AU12GoUpImage" } },
-		{ typeof(Screen13Manager), new[] { "UI_AU13GoLeftUpImage", "UI_AL13GoLeftImage" } },
-		{ typeof(Screen14Manager), new[] { "UI_AD14GoLeftDownImage", "UI_AL14GoLeftImage" } },
-		{ typeof(Screen15Manager), new[] { "UI_AD15GoDownImage", "UI_AL15GoLeftImage", "UI_AR15GoRightImage" } },
-	};
-
-	// Continues at a room of Scene6; every room there holds its marks, so the exits can be followed.
-	private void ContinueInPipes(int screenIndex)
-	{
-		ContinueAt(screenIndex, screen =>
-		{
-			if (SceneManager.GetActiveScene().name != "Scene6")
-				return;
-			foreach (KeyValuePair<Type, string[]> room in Marks)
-			{
-				CanvasHolds(GameObject.Find(GameHost.ScreenName(room.Key)), room.Value);
-			}
-		});
-	}
-
 	// The hero waits in the room: its marks show.
 	private bool Ready(int screenIndex)
 	{
-		return Marks[GameHost.ScreenAt(screenIndex)].Any(mark => FindIn(ScreenRoots[GameHost.ScreenAt(screenIndex)], mark).activeInHierarchy);
+		return GameHost.Marks[GameHost.ScreenAt(screenIndex)].Any(mark => FindIn(ScreenRoots[GameHost.ScreenAt(screenIndex)], mark).activeInHierarchy);
 	}
 
 	// The game goes to the room, entered as a neighbour's exit sets it, and the hero walks in.
@@ -91,7 +65,7 @@ public class Screens9To15Tests : GameTest
 		Console.SetOut(log);
 		try
 		{
-			ContinueInPipes(10); // from Screen8, which sets the left side; the first time the red flies off
+			ContinueAt(10); // from Screen8, which sets the left side; the first time the red flies off
 			Game.screen8State.InPipe = true; // as Screen8 left it when the hero went into the pipe
 			Assert.Equal("p2_in", Clip("hero9_baked").currentSequence.name);
 			Assert.Empty(GameObject.Find("red9a_baked").GetComponentsInChildren<GAFBakedMovieClip>());
@@ -118,7 +92,7 @@ public class Screens9To15Tests : GameTest
 	[Fact]
 	public void Screen10ShowsTheRedLightTheFirstTimeAndLeadsDownToScreen9LeftToScreen11AndRightToScreen12()
 	{
-		ContinueInPipes(11); // from Screen9 below, the first time: the red light, then the red is gone
+		ContinueAt(11); // from Screen9 below, the first time: the red light, then the red is gone
 		Assert.Equal("p3_red", Clip("hero10_baked").currentSequence.name);
 		Assert.Empty(GameObject.Find("red10a_baked").GetComponentsInChildren<GAFBakedMovieClip>());
 		Assert.False(Game.screen10State.FirstTimeOnScreen);
@@ -134,7 +108,7 @@ public class Screens9To15Tests : GameTest
 	[Fact]
 	public void Screen11OpensTheGateWithTheWheelAndTheArrowsGameAndLeadsOnToScreen27()
 	{
-		ContinueInPipes(12); // the first time the red flies out before the hero can go on
+		ContinueAt(12); // the first time the red flies out before the hero can go on
 		Assert.Equal("peek_loop", Clip("red11c_baked").currentSequence.name);
 		Assert.False(Game.screen11State.FirstTimeOnScreen);
 		Exit("UI_AR11GoRightImage", 11, "hero10_baked", "p3_in_left");
@@ -187,7 +161,7 @@ public class Screens9To15Tests : GameTest
 	[Fact]
 	public void Screen12LeadsLeftToScreen10RightToScreen13AndUpToScreen15()
 	{
-		ContinueInPipes(13);
+		ContinueAt(13);
 		ExitsLead(13, Enum.GetValues<GameManager.Screen12State.EnterFromEnum>(), side => Game.screen12State.EnterFrom = side,
 			("UI_AL12GoLeftImage", 11, "hero10_baked", "p3_in_right"),
 			("UI_AR12GoRightImage", 14, "hero13_baked", "p6_in_p5"),
@@ -198,17 +172,33 @@ public class Screens9To15Tests : GameTest
 	[Fact]
 	public void Screen13LeadsLeftToScreen12AndUpToScreen14()
 	{
-		ContinueInPipes(14);
+		ContinueAt(14);
 		ExitsLead(14, Enum.GetValues<GameManager.Screen13State.EnterFromEnum>(), side => Game.screen13State.EnterFrom = side,
 			("UI_AL13GoLeftImage", 13, "hero12a_baked", "p5_in_p6"),
 			("UI_AU13GoLeftUpImage", 15, "hero14_baked", "p3_in"));
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
+	// The binocular hint marks a room's ways out with arrows, not circles.
+	[Fact]
+	public void BinocularHintInAPipeRoomPointsAnArrowAtEachOfItsExits()
+	{
+		ContinueAt(14);
+		Assert.True(Ready(14));
+		EngineHost.Click(GameObject.Find("BHintImage"));
+		EngineHost.Run(0.5f);
+		foreach (string mark in GameHost.Marks[typeof(Screen13Manager)])
+		{
+			Assert.Single(Mark(mark).GetComponentsInChildren<BHintArrowScript>());
+		}
+		Assert.Empty(ScreenRoots[typeof(Screen13Manager)].GetComponentsInChildren<BHintCircleScript>());
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
 	[Fact]
 	public void Screen14LeadsLeftToScreen15AndDownToScreen13()
 	{
-		ContinueInPipes(15);
+		ContinueAt(15);
 		ExitsLead(15, Enum.GetValues<GameManager.Screen14State.EnterFromEnum>(), side => Game.screen14State.EnterFrom = side,
 			("UI_AL14GoLeftImage", 16, "hero15_baked", "p8_in_right"),
 			("UI_AD14GoLeftDownImage", 14, "hero13_baked", "p6_in_p7"));
@@ -218,7 +208,7 @@ public class Screens9To15Tests : GameTest
 	[Fact]
 	public void Screen15LeadsDownToScreen12RightToScreen14AndLeftToScreen16InScene7()
 	{
-		ContinueInPipes(16);
+		ContinueAt(16);
 		ExitsLead(16, Enum.GetValues<GameManager.Screen15State.EnterFromEnum>(), side => Game.screen15State.EnterFrom = side,
 			("UI_AD15GoDownImage", 13, "hero12a_baked", "p5_in_p8"),
 			("UI_AR15GoRightImage", 15, "hero14_baked", "p3_in_left"),

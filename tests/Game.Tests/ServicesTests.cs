@@ -23,7 +23,7 @@ public class ServicesTests : GameTest
 	// B hint opens the hints-buy popup.
 	private HintsBuyCanvasScript OpenHintsBuyPopup()
 	{
-		ContinueAt(3, screen => CanvasHolds(screen, "UIPressRedLightImage", "UIPressWholeTableImage", "UITakeCupImage", "UIPureWaterImage", "UIBigBottleImage"));
+		ContinueAt(3);
 		EngineHost.Click(GameObject.Find("BHintImage"));
 		EngineHost.Run(AppConfigurationScript.BINOCULAR_HINT_SHOW_TIME + 0.5f);
 		Assert.Equal(0, Game.playerData.payment.bHintCount);
