@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Xml;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -246,7 +247,7 @@ public class MainMenuTests : GameTest
 	}
 
 	[Fact]
-	public void SettingsOpenOnTheRopeCloseOnEscapeAndSaveTheChosenLanguageFallingBackToEnglish()
+	public void SettingsOpenOnTheRopeCloseOnEscapeAndTheChosenLanguageIsLoadedAndKeptOnTheNextBoot()
 	{
 		Saved(data => { });
 		Boot(3.5f);
@@ -258,14 +259,37 @@ public class MainMenuTests : GameTest
 
 		Settings.OnUILanguageChangePressed();
 		Assert.Equal("Italiano", GameObject.Find("LanguageChangeText").GetComponent<Text>().text);
+		Assert.Equal("Accedi", GameObject.Find("SettingsGPGText").GetComponent<Text>().text);
 		EngineHost.PressKey(KeyCode.Escape); // closes the settings, and asks nothing
 		EngineHost.Run(1f);
 		Assert.False(Settings.SettingsAreOpen);
 		Assert.False(Game.popupsManager.RUSureExitPopupOpen);
 		Assert.Equal("Italian", PlayerPrefs.GetString("selectedLanguage"));
-		Assert.Equal("English", LangScript.getLanguage()); // the texts hold no Italian
-		Assert.Equal("Play", GameObject.Find("PlayButtonText").GetComponent<Text>().text);
+		Assert.Equal("Gioca", GameObject.Find("PlayButtonText").GetComponent<Text>().text);
+
+		EngineHost.Reset();
+		Boot();
+		Assert.Equal("Italian", LangScript.getLanguage());
+		Assert.Equal("Gioca", GameObject.Find("PlayButtonText").GetComponent<Text>().text);
 		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void EveryLanguageTheSettingsOfferLoadsAndHoldsATextForEachEnglishKey()
+	{
+		Boot();
+		XmlDocument file = new XmlDocument();
+		file.LoadXml(((TextAsset)Resources.Load("Languages/languages_texts", typeof(TextAsset))).text);
+		foreach (string language in LangScript.LanguagesReferenceNames)
+		{
+			LangScript.setLanguage(language);
+			Assert.Equal(language, LangScript.getLanguage()); // not the fallback to English
+			foreach (XmlElement text in file.DocumentElement["English"])
+			{
+				string key = text.GetAttribute("name");
+				Assert.True(LangScript.getString(key) != "", language + " has no text for " + key);
+			}
+		}
 	}
 
 	[Fact]
