@@ -545,12 +545,28 @@ public static class GameHost
 			case "quit":
 				return false;
 			case "wait":
-				EngineHost.Run(float.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture));
+				float seconds;
+				if (words.Length < 2 || !float.TryParse(words[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out seconds))
+				{
+					Console.WriteLine("Usage: wait SECONDS");
+					return true;
+				}
+				EngineHost.Run(seconds);
 				return true;
 			case "click":
+				if (words.Length < 2)
+				{
+					Console.WriteLine("Usage: click NAME");
+					return true;
+				}
 				EngineHost.Click(GameObject.Find(words[1]));
 				break;
 			case "send":
+				if (words.Length < 3)
+				{
+					Console.WriteLine("Usage: send OBJECT METHOD [ARG]");
+					return true;
+				}
 				if (words[2].StartsWith("OnBuyPart"))
 				{
 					// The dev panel's chapter switches: the start does not open a chapter that was not bought.
@@ -561,7 +577,13 @@ public static class GameHost
 				target.SendMessage(words[2], words.Length > 3 ? ParseArgument(target, words[2], words[3]) : null);
 				break;
 			case "key":
-				EngineHost.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1]));
+				KeyCode key;
+				if (words.Length < 2 || !Enum.TryParse(words[1], out key))
+				{
+					Console.WriteLine("Usage: key NAME, of a KeyCode");
+					return true;
+				}
+				EngineHost.PressKey(key);
 				break;
 			default:
 				Console.WriteLine("Commands: click NAME | send OBJECT METHOD [ARG] | key NAME | wait SECONDS | quit");
