@@ -64,6 +64,7 @@ public class FBUtils : Singleton<FBUtils>
 			Debug.Log ("FB is initialized");
 			FB.ActivateApp ();
 			FB.Mobile.FetchDeferredAppLinkData (DeepLinkCallback);
+			FB.GetAppLink (DeepLinkCallback);
 		} else {
 			Debug.Log ("Failed to Initialize the Facebook SDK");
 		}
