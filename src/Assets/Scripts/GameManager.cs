@@ -842,7 +842,7 @@ public class GameManager : Singleton<GameManager>
 		public void Clear()
 		{		
 			enterFrom = EnterFromEnum.Right;
-			firstTimeOnScreen = false;
+			firstTimeOnScreen = true;
 			cactusDrunk = false;
 			cactus1Sleeping = false;
 			tookCactusFromCactus = false;
