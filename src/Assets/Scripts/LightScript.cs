@@ -17,6 +17,7 @@ public class LightScript : MonoBehaviour
     float mLightChangeTargetAlphaValue;
     float mLighyChangeSourceAlphaValue;
     float mLightChangeStepChange;
+    Coroutine mLightEffectCoroutine;
 
     // Use this for initialization
     void Start ()
@@ -35,8 +36,13 @@ public class LightScript : MonoBehaviour
     {
         mSwitchOn = switchOn;
         mSwitchTimeCount = SWITCH_TIME;
+        if (mLightEffectCoroutine != null) {
+            StopCoroutine(mLightEffectCoroutine);
+            mLightEffectCoroutine = null;
+        }
+        mLightChaneTimeCount = 0;
         if (mSwitchOn) {
-            StartCoroutine(MakeLightEffect());
+            mLightEffectCoroutine = StartCoroutine(MakeLightEffect());
         }
     }
 
