@@ -195,6 +195,7 @@ public class Screens27To34Tests : GameTest
 		Solve("11 21 31 32 33 23 13 12");
 		EngineHost.Run(2.1f);
 		Assert.Equal(1, Game.screen29State.treeGameLevel); // one pass short on the first cube
+		Assert.Equal(Cube("00").sizeDelta, Cube("11").sizeDelta); // left behind, the first cube stops breathing at its size
 		Solve("11");
 		EngineHost.Run(2.1f);
 		Assert.Equal(2, Game.screen29State.treeGameLevel);
@@ -204,12 +205,16 @@ public class Screens27To34Tests : GameTest
 	// Clicks the lights game's cubes in turn (each "row column").
 	private void Solve(string path)
 	{
-		GameObject board = FindIn(LightsGame(), "Board");
 		foreach (string cube in path.Split(' '))
 		{
-			EngineHost.Click(FindIn(board, "Line" + cube[0]).transform.GetChild(cube[1] - '0').gameObject);
+			EngineHost.Click(Cube(cube).gameObject);
 			EngineHost.Step();
 		}
+	}
+
+	private RectTransform Cube(string rowColumn)
+	{
+		return (RectTransform)FindIn(FindIn(LightsGame(), "Board"), "Line" + rowColumn[0]).transform.GetChild(rowColumn[1] - '0');
 	}
 
 	private GameObject LightsGame()

@@ -231,8 +231,8 @@ public class PatternGameCubeScript : MonoBehaviour {
 		mBreathEffectOn = bEnable;
 
 		if (bEnable == false) {
-			(mImage1.gameObject.transform as RectTransform).sizeDelta = new Vector2(1, 1);
-			(mImage2.gameObject.transform as RectTransform).sizeDelta = new Vector2(1, 1);
+			(mImage1.gameObject.transform as RectTransform).localScale = new Vector2(1, 1);
+			(mImage2.gameObject.transform as RectTransform).localScale = new Vector2(1, 1);
 		}
 	}
 
