@@ -619,6 +619,7 @@ public class Screen36Manager : ScreenBaseScript
 		mTVGAFMovieClip.setSequence("tv_blank", true);
 		mCableOnImage.SetActive(Singleton<GameManager>.Instance.screen36State.cableIsConnected);
 		mCableOffImage.SetActive(! Singleton<GameManager>.Instance.screen36State.cableIsConnected);
+		mStateCrabWorkingOut = false;
 		mCrabGAFMovieClip.settings.wrapMode = GAFWrapMode.Once;
 		mCrabGAFMovieClip.setSequence(Singleton<GameManager>.Instance.screen36State.crabEyeFellDown ? "sms_loop_1_NE" : "sms_loop_1", true);
 		mSharkGAFMovieClip.settings.wrapMode = GAFWrapMode.Once;
