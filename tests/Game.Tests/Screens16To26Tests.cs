@@ -142,11 +142,11 @@ public class Screens16To26Tests : GameTest
 		Exits("UI_AL19GoLeftImage", "hero19_baked", "p12_down_left");
 		WalksIn(19, typeof(Screen18Manager), "hero18_baked", "p11_in");
 
-		// Back on the left side, the way out to the left leads to screen 12 (Screen11, Scene6), as the code names it.
+		// Back on the left side, the way out to the left leads straight to screen 19 (Screen18), as every other left exit.
 		Exits("UI_AR18GoRightImage", "hero18_baked", "turn_back");
 		WalksIn(20, typeof(Screen19Manager), "hero19_baked", "p12_in_left");
-		Exits("UI_AL19GoLeftImage", "hero19_baked", null, 3f);
-		Assert.Equal(12, Screens.currentScreen);
+		Exits("UI_AL19GoLeftImage", "hero19_baked", null);
+		WalksIn(19, typeof(Screen18Manager), "hero18_baked", "p11_in");
 		Assert.Equal(20, SavedData().general.lastScreenPlayed);
 		Assert.Empty(EngineHost.Exceptions);
 	}

@@ -210,7 +210,7 @@ public class Screen19Manager : ScreenBaseScript
           }
           else if (mState == SCREEN_STATE.ReadyOnLeft)
           {
-            SendScreenFinishedEvent(false, ScreenConstants.SCREEN_12, true);
+            SendScreenFinishedEvent(false, ScreenConstants.SCREEN_19, true);
           }
           else if (mState == SCREEN_STATE.ReadyOnRight)
           {
