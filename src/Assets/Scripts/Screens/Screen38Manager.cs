@@ -585,7 +585,7 @@ public class Screen38Manager : ScreenBaseScript
 
 				case SCREEN_STATE.Idle3:
 				{
-					ShowONGoingAnimation();
+					HideOnGoingAnimation();
 					mHeroGAFMovieClip.settings.wrapMode = GAFInternal.Core.GAFWrapMode.Loop;
 					mHeroGAFMovieClip.setSequence("idle3", true);
 					mUIDoorImage.SetActive(true);
