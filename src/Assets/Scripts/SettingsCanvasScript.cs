@@ -289,7 +289,7 @@ public class SettingsCanvasScript : MonoBehaviour
 			mMouseDragStartYPosition = Input.mousePosition.y;
 			mSettingsBKPanel.raycastTarget = true;
 			UpdateTexts(Singleton<SocialServicesHelper>.Instance.IsAuthenticated());
-			if(!Singleton<GameManager>.Instance.playerData.general.usedSettingsRope)
+			if(Singleton<GameManager>.Instance.playerData != null && !Singleton<GameManager>.Instance.playerData.general.usedSettingsRope)
 			{
 				Singleton<GameManager>.Instance.playerData.general.usedSettingsRope = true;
 				Singleton<GameManager>.Instance.SaveData();
