@@ -309,6 +309,15 @@ public class Screens35To39Tests : GameTest
 		Assert.Equal("move_tv1", tv.currentSequence.name); // the wrong picture: the TV does not go
 		EngineHost.Run(0.6f);
 		Assert.True(Game.screen37State.fishermanInWater);
+		Click("UI_AR37ExitRightImage", 1.1f);
+		EngineHost.Run(4f);
+		Assert.Equal(37, Screens.currentScreen);
+		Click("UI_AL36GoOutLeft", 1.1f);
+		EngineHost.Run(4f);
+		Assert.Equal(38, Screens.currentScreen);
+		hero = Clip("hero37a_baked");
+		tv = Clip("tv37b_baked");
+		Assert.Equal("idle_1", tv.currentSequence.name); // back from Screen36, the TV shows the antenna's picture
 		for (int turn = 2; turn <= 6; turn++)
 		{
 			Click("UI_37AntenaImage", 1.1f);

@@ -230,7 +230,7 @@ public class Screen37Manager : ScreenBaseScript
             if (Singleton<GameManager>.Instance.screen37State.antennaIndex > 0)
             {
                 mTVGAFMovieClip.settings.wrapMode = GAFWrapMode.Loop;
-                mTVGAFMovieClip.setSequence("idle" + Singleton<GameManager>.Instance.screen37State.antennaIndex, true);
+                mTVGAFMovieClip.setSequence("idle_" + Singleton<GameManager>.Instance.screen37State.antennaIndex, true);
             }
             else
             {
