@@ -8,7 +8,7 @@ public class GeneralUtilsScript : MonoBehaviour {
     {
         if (xmlElement != null)
         {
-            bool.TryParse(xmlElement.InnerText, out outValue);
+            if (!bool.TryParse(xmlElement.InnerText, out outValue)) outValue = defValue;
         }
         else
         {
@@ -20,7 +20,7 @@ public class GeneralUtilsScript : MonoBehaviour {
     {
         if (xmlElement != null)
         {
-            float.TryParse(xmlElement.InnerText, out outValue);
+            if (!float.TryParse(xmlElement.InnerText, out outValue)) outValue = defValue;
         }
         else
         {
@@ -32,7 +32,7 @@ public class GeneralUtilsScript : MonoBehaviour {
     {
         if (xmlElement != null)
         {
-            uint.TryParse(xmlElement.InnerText, out outValue);
+            if (!uint.TryParse(xmlElement.InnerText, out outValue)) outValue = defValue;
         }
         else
         {
@@ -44,7 +44,7 @@ public class GeneralUtilsScript : MonoBehaviour {
     {
         if (xmlElement != null)
         {
-            int.TryParse(xmlElement.InnerText, out outValue);
+            if (!int.TryParse(xmlElement.InnerText, out outValue)) outValue = defValue;
         }
         else
         {
@@ -56,7 +56,7 @@ public class GeneralUtilsScript : MonoBehaviour {
     {
         if (xmlElement != null)
         {
-            long.TryParse(xmlElement.InnerText, out outValue);
+            if (!long.TryParse(xmlElement.InnerText, out outValue)) outValue = defValue;
         }
         else
         {
