@@ -1351,6 +1351,7 @@ public class Screen7Manager : ScreenBaseScript
 			for (int i = 0; i < 4; i++)
 			{
 				mRiddleOptions[i].color = new Color (0,0,0,0);
+				mRiddleOptions[i].raycastTarget = false;
 			}
 
 			// is result true?
