@@ -123,6 +123,13 @@ public class HintsBuyCanvasScript : PopupBaseScript {
     void DestroyMe()
     {
         Singleton<GameManager>.Instance.popupsManager.HintBuyPopupOpen = false;
+        Singleton<EventManagerScript>.Instance.StopListening("event_rewardVideoFinished", OnRewardedVideoFinished);
+        if (mBNeedToReturnSoundAfterMovie)
+        {
+            mBNeedToReturnSoundAfterMovie = false;
+            Singleton<AudioManager>.Instance.ContinueAllSounds();
+            Singleton<AudioManager>.Instance.BackgroundMusicVolumeChange(mBackgroundMusicVolumeBeforeVideoAd, 2.0f);
+        }
         Singleton<EventManagerScript>.Instance.TriggerEvent("event__buyPanelClosed", mCloseResult);
         Destroy(this.gameObject);
     }
@@ -213,8 +220,9 @@ public class HintsBuyCanvasScript : PopupBaseScript {
     {
         if (Singleton<SupersonicUtils>.Instance.IsVideoReady())
         {
+            Singleton<EventManagerScript>.Instance.StopListening("event_rewardVideoFinished", OnRewardedVideoFinished);
             Singleton<EventManagerScript>.Instance.StartListening("event_rewardVideoFinished", OnRewardedVideoFinished);
-            if (Singleton<GameManager>.Instance.playerData.general.soundsEnabled)
+            if (Singleton<GameManager>.Instance.playerData.general.soundsEnabled && !mBNeedToReturnSoundAfterMovie)
             {
                 mBNeedToReturnSoundAfterMovie = true;
                 Singleton<AudioManager>.Instance.PauseAllSounds();
