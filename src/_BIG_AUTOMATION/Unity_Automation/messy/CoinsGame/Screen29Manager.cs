@@ -395,7 +395,6 @@ public class Screen29Manager : ScreenBaseScript
 			hintIndex = HintsManager.SCREEN_28_OWL_ON_SWING;
 		}
 		else if (Singleton<GameManager>.Instance.screen28State.owlOnSwing == true && 
-			Singleton<ItemsManager>.Instance.HaveItem(ItemsManager.GAME_ITEMS.S29_Owl) == true &&
 			Singleton<GameManager>.Instance.screen27State.owlState == GameManager.Screen27State.OwlStateEnum.Regular)
 		{
 			hintIndex = HintsManager.SCREEN_28_OWL_ON_GROUND1;
