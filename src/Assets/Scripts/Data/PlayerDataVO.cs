@@ -269,108 +269,108 @@ public class PlayerDataVO
     {
         XmlDocument xmlDoc = new XmlDocument();
         XmlElement root = (XmlElement)xmlDoc.AppendChild(xmlDoc.CreateElement("root"));
-        XmlElement genel = xmlDoc.CreateElement("general");
-		XmlElement odeme = xmlDoc.CreateElement("payment");
-        XmlElement hediye = xmlDoc.CreateElement("rateus");
+        XmlElement generalElement = xmlDoc.CreateElement("general");
+		XmlElement paymentElement = xmlDoc.CreateElement("payment");
+        XmlElement rateUsElement = xmlDoc.CreateElement("rateus");
         XmlElement block = xmlDoc.CreateElement("block");
         XmlElement config = xmlDoc.CreateElement("configuration");
 	    XmlElement savingInfo = xmlDoc.CreateElement("savingPointInfo");
 
 		//GENERAL
-	    root.AppendChild(genel);
+	    root.AppendChild(generalElement);
 		XmlNode outNode = xmlDoc.CreateNode(XmlNodeType.Element, "dbVersion", string.Empty);
 		outNode.InnerText = AppConfigurationScript.DBVersion.ToString();
-		genel.AppendChild(outNode);
+		generalElement.AppendChild(outNode);
 
         outNode = xmlDoc.CreateNode(XmlNodeType.Element, "isFirstTime", string.Empty);
         outNode.InnerText = general.isFirstTime.ToString();
-        genel.AppendChild(outNode);
+        generalElement.AppendChild(outNode);
         outNode = xmlDoc.CreateNode(XmlNodeType.Element, "mSoundsEnabled", string.Empty);
         outNode.InnerText = general.mSoundsEnabled.ToString();
-        genel.AppendChild(outNode);
+        generalElement.AppendChild(outNode);
         outNode = xmlDoc.CreateNode(XmlNodeType.Element, "lastScreenPlayed", string.Empty);
 		outNode.InnerText = general.lastScreenPlayed.ToString();
-        genel.AppendChild(outNode);
+        generalElement.AppendChild(outNode);
         outNode = xmlDoc.CreateNode(XmlNodeType.Element, "totalGameTimePlayed", string.Empty);
 		outNode.InnerText = general.totalGameTimePlayed.ToString();
-        genel.AppendChild(outNode);
+        generalElement.AppendChild(outNode);
         outNode = xmlDoc.CreateNode(XmlNodeType.Element, "fbMinTimeEventSent", string.Empty);
         outNode.InnerText = general.fbMinTimeEventSent.ToString();
-        genel.AppendChild(outNode);
+        generalElement.AppendChild(outNode);
         outNode = xmlDoc.CreateNode(XmlNodeType.Element, "firstTimeFlowEncounterMark", string.Empty);
 		outNode.InnerText = GeneralUtilsScript.boolArrayIntoString(general.firstTimeFlowEncounterMark);
-		genel.AppendChild(outNode);
+		generalElement.AppendChild(outNode);
 		outNode = xmlDoc.CreateNode(XmlNodeType.Element, "ABNumber", string.Empty);
 		outNode.InnerText = general.ABNumber.ToString();
-		genel.AppendChild(outNode);
+		generalElement.AppendChild(outNode);
 
 		outNode = xmlDoc.CreateNode(XmlNodeType.Element, "usedSettingsRope", string.Empty);
 		outNode.InnerText = general.usedSettingsRope.ToString();
-		genel.AppendChild(outNode);
+		generalElement.AppendChild(outNode);
 		outNode = xmlDoc.CreateNode(XmlNodeType.Element, "numOfRewardedVideoWatched", string.Empty);
 		outNode.InnerText = general.numOfRewardedVideoWatched.ToString();
-		genel.AppendChild(outNode);
+		generalElement.AppendChild(outNode);
 		outNode = xmlDoc.CreateNode(XmlNodeType.Element, "privacyPolicyAgreed", string.Empty);
 		outNode.InnerText = general.privacyPolicyAgreed.ToString();
-		genel.AppendChild(outNode);
+		generalElement.AppendChild(outNode);
 		outNode = xmlDoc.CreateNode(XmlNodeType.Element, "AdvertisingId", string.Empty);
 		outNode.InnerText = general.AdvertisingId;
-		genel.AppendChild(outNode);
+		generalElement.AppendChild(outNode);
 		outNode = xmlDoc.CreateNode(XmlNodeType.Element, "playerFinishedPart1", string.Empty);
 		outNode.InnerText = general.playerFinishedPart1.ToString();
-		genel.AppendChild(outNode);
+		generalElement.AppendChild(outNode);
 		outNode = xmlDoc.CreateNode(XmlNodeType.Element, "playerFinishedPart2", string.Empty);
 		outNode.InnerText = general.playerFinishedPart2.ToString();
-		genel.AppendChild(outNode);
+		generalElement.AppendChild(outNode);
         outNode = xmlDoc.CreateNode(XmlNodeType.Element, "allowScreenSelection", string.Empty);
         outNode.InnerText = general.allowScreenSelection.ToString();
-        genel.AppendChild(outNode);
+        generalElement.AppendChild(outNode);
 	    outNode = xmlDoc.CreateNode(XmlNodeType.Element, "autoSigninGoogle", string.Empty);
 	    outNode.InnerText = general.autoSigninGoogle.ToString();
-	    genel.AppendChild(outNode);
+	    generalElement.AppendChild(outNode);
 	    outNode = xmlDoc.CreateNode(XmlNodeType.Element, "userIsAThief", string.Empty);
 	    outNode.InnerText = general.userIsAThief.ToString();
-	    genel.AppendChild(outNode);
+	    generalElement.AppendChild(outNode);
 		outNode = xmlDoc.CreateNode(XmlNodeType.Element, "FBUserIdToken", string.Empty);
 	    outNode.InnerText = general.FBUserIdToken;
-	    genel.AppendChild(outNode);
+	    generalElement.AppendChild(outNode);
 	    outNode = xmlDoc.CreateNode(XmlNodeType.Element, "hintTutorialShowed", string.Empty);
 	    outNode.InnerText = general.hintTutorialShowed.ToString();
-	    genel.AppendChild(outNode);
+	    generalElement.AppendChild(outNode);
 	    outNode = xmlDoc.CreateNode(XmlNodeType.Element, "musicEnabled", string.Empty);
 	    outNode.InnerText = general.musicEnabled.ToString();
-	    genel.AppendChild(outNode);
+	    generalElement.AppendChild(outNode);
 	    outNode = xmlDoc.CreateNode(XmlNodeType.Element, "musicVolume", string.Empty);
 	    outNode.InnerText = general.musicVolume.ToString();
-	    genel.AppendChild(outNode);
+	    generalElement.AppendChild(outNode);
 	    outNode = xmlDoc.CreateNode(XmlNodeType.Element, "soundsVolume", string.Empty);
 	    outNode.InnerText = general.soundsVolume.ToString();
-        genel.AppendChild(outNode);
+        generalElement.AppendChild(outNode);
 	   
 	    //PAYMENT
-	    root.AppendChild(odeme);
+	    root.AppendChild(paymentElement);
 		outNode = xmlDoc.CreateNode(XmlNodeType.Element, "bHintCount", string.Empty);
 		outNode.InnerText = payment.bHintCount.ToString();
-		odeme.AppendChild(outNode);
+		paymentElement.AppendChild(outNode);
 		outNode = xmlDoc.CreateNode(XmlNodeType.Element, "picHintCount", string.Empty);
 		outNode.InnerText = payment.picHintCount.ToString();
-		odeme.AppendChild(outNode);
+		paymentElement.AppendChild(outNode);
 	    outNode = xmlDoc.CreateNode(XmlNodeType.Element, "part2Open", string.Empty);
 	    outNode.InnerText = payment.part2Open.ToString();
-	    odeme.AppendChild(outNode);
+	    paymentElement.AppendChild(outNode);
 	    outNode = xmlDoc.CreateNode(XmlNodeType.Element, "part3Open", string.Empty);
 	    outNode.InnerText = payment.part3Open.ToString();
-	    odeme.AppendChild(outNode);
+	    paymentElement.AppendChild(outNode);
 		
 		//RATE & WIN
 		
-	    root.AppendChild(hediye);
+	    root.AppendChild(rateUsElement);
 		outNode = xmlDoc.CreateNode(XmlNodeType.Element, "doNotShowAgain", string.Empty);
 		outNode.InnerText = rateUs.doNotShowAgain.ToString();
-		hediye.AppendChild(outNode);
+		rateUsElement.AppendChild(outNode);
 	    outNode = xmlDoc.CreateNode(XmlNodeType.Element, "disableIOS11Review", string.Empty);
 	    outNode.InnerText = rateUs.disableIOS11Review.ToString();
-	    hediye.AppendChild(outNode);
+	    rateUsElement.AppendChild(outNode);
 		
 		//BLOCK USER
 
