@@ -203,8 +203,8 @@ public class Screen47Manager : ScreenBaseScript
         mResultImageBad = Resources.Load<Sprite>("memory_game_x");
         mHeroGAFMovieClip.on_stop_play += delegate(IGAFMovieClip movieClip)
         {
-            string text2 = movieClip.sequenceIndexToName(movieClip.getCurrentSequenceIndex());
-            if (text2 == "enter")
+            string sequenceName = movieClip.sequenceIndexToName(movieClip.getCurrentSequenceIndex());
+            if (sequenceName == "enter")
             {
                 mHeroGAFMovieClip.settings.wrapMode = GAFWrapMode.Loop;
                 mHeroGAFMovieClip.setSequence("hero_idle1", true);
@@ -212,23 +212,23 @@ public class Screen47Manager : ScreenBaseScript
                 mBirdmanGAFMovieClip.setSequence("birdman_idle", true);
                 SetState(Screen47Manager.SCREEN_STATE.Idle1);
             }
-            else if (text2 == "hero_giraff_talk1")
+            else if (sequenceName == "hero_giraff_talk1")
             {
                 mHeroGAFMovieClip.settings.wrapMode = GAFWrapMode.Loop;
                 mHeroGAFMovieClip.setSequence("hero_idle1", true);
                 SetState(Screen47Manager.SCREEN_STATE.Idle1);
             }
-            else if (text2 == "hero_giraff_talk2" || text2 == "giraff_short")
+            else if (sequenceName == "hero_giraff_talk2" || sequenceName == "giraff_short")
             {
                 SetState(Screen47Manager.SCREEN_STATE.PlayMemoryGame);
             }
-            else if (text2 == "hero_armadila")
+            else if (sequenceName == "hero_armadila")
             {
                 mHeroGAFMovieClip.settings.wrapMode = GAFWrapMode.Loop;
                 mHeroGAFMovieClip.setSequence("hero_idle1", true);
                 SetState(Screen47Manager.SCREEN_STATE.Idle1);
             }
-            else if (text2 == "ball_pick")
+            else if (sequenceName == "ball_pick")
             {
                 Singleton<GameManager>.Instance.screen47State.ballOnCar = false;
                 Singleton<ItemsManager>.Instance.AddItem(ItemsManager.GAME_ITEMS.S47_Ball);
@@ -236,7 +236,7 @@ public class Screen47Manager : ScreenBaseScript
                 mHeroGAFMovieClip.setSequence("hero_idle1", true);
                 SetState(Screen47Manager.SCREEN_STATE.Idle1);
             }
-            else if (text2 == "hero_bottle")
+            else if (sequenceName == "hero_bottle")
             {
                 Singleton<GameManager>.Instance.screen47State.tookBottle = true;
                 Singleton<ItemsManager>.Instance.AddItem(ItemsManager.GAME_ITEMS.S47_Bottle);
@@ -246,7 +246,7 @@ public class Screen47Manager : ScreenBaseScript
                 mGiraffeGAFMovieClip.setSequence("giraff_idle", true);
                 SetState(Screen47Manager.SCREEN_STATE.Idle1);
             }
-            else if (text2 == "memory_fail")
+            else if (sequenceName == "memory_fail")
             {
                 mHeroGAFMovieClip.settings.wrapMode = GAFWrapMode.Loop;
                 mHeroGAFMovieClip.setSequence("hero_idle1", true);
@@ -254,7 +254,7 @@ public class Screen47Manager : ScreenBaseScript
                 mGiraffeGAFMovieClip.setSequence("giraff_idle", true);
                 SetState(Screen47Manager.SCREEN_STATE.Idle1);
             }
-            else if (text2 == "memory_win")
+            else if (sequenceName == "memory_win")
             {
                 Singleton<GameManager>.Instance.screen47State.wonMemoryGame = true;
                 Singleton<ItemsManager>.Instance.AddItem(ItemsManager.GAME_ITEMS.S47_Corc);
@@ -265,7 +265,7 @@ public class Screen47Manager : ScreenBaseScript
                 mGiraffeGAFMovieClip.setSequence("giraff_idle", true);
                 SetState(Screen47Manager.SCREEN_STATE.Idle1);
             }
-            else if (text2 == "hero_banana")
+            else if (sequenceName == "hero_banana")
             {
                 mHeroGAFMovieClip.settings.wrapMode = GAFWrapMode.Loop;
                 mHeroGAFMovieClip.setSequence("hero_idle1", true);
@@ -273,7 +273,7 @@ public class Screen47Manager : ScreenBaseScript
                 mMonkeyDriverMovieClip.setSequence("monkey_driver_idle", true);
                 SetState(Screen47Manager.SCREEN_STATE.Idle1);
             }
-            else if (text2 == "hero_give_money_wrong")
+            else if (sequenceName == "hero_give_money_wrong")
             {
                 mHeroGAFMovieClip.settings.wrapMode = GAFWrapMode.Loop;
                 mHeroGAFMovieClip.setSequence("hero_idle1", true);
@@ -281,29 +281,29 @@ public class Screen47Manager : ScreenBaseScript
                 mMonkeyDriverMovieClip.setSequence("monkey_driver_idle", true);
                 SetState(Screen47Manager.SCREEN_STATE.Idle1);
             }
-            else if (text2 == "hero_give_money1")
+            else if (sequenceName == "hero_give_money1")
             {
                 Singleton<ItemsManager>.Instance.RemoveItem(ItemsManager.GAME_ITEMS.S44_Bill50);
                 SendGameFlowEventWithCheck(AnalyticsUtils.FLOW__SCREEN47__MONKEY_TO_MONKEY, 0L);
                 Singleton<GameManager>.Instance.screen47State.monkeyGotMoney = true;
                 SetState(Screen47Manager.SCREEN_STATE.MonkeyGame);
             }
-            else if (text2 == "back_to_monkey_game")
+            else if (sequenceName == "back_to_monkey_game")
             {
                 SetState(Screen47Manager.SCREEN_STATE.MonkeyGame);
             }
-            else if (text2 == "monkey_game_idle_to_idle1")
+            else if (sequenceName == "monkey_game_idle_to_idle1")
             {
                 mHeroGAFMovieClip.settings.wrapMode = GAFWrapMode.Loop;
                 mHeroGAFMovieClip.setSequence("hero_idle1", true);
                 SetState(Screen47Manager.SCREEN_STATE.Idle1);
             }
-            else if (text2 == "idle1_to_left")
+            else if (sequenceName == "idle1_to_left")
             {
                 Singleton<GameManager>.Instance.screen44State.enterFrom = GameManager.Screen44State.EnterFromEnum.RightLimo;
                 SendScreenFinishedEvent(false, 45, false);
             }
-            else if (text2 == "weel_limo")
+            else if (sequenceName == "weel_limo")
             {
                 Singleton<ItemsManager>.Instance.AddItem(ItemsManager.GAME_ITEMS.S46_Bycicle);
                 Singleton<GameManager>.Instance.screen47State.tookWheel = true;
@@ -314,8 +314,8 @@ public class Screen47Manager : ScreenBaseScript
         };
         mArmadilGAFMovieClip.on_stop_play += delegate(IGAFMovieClip movieClip)
         {
-            string text = movieClip.sequenceIndexToName(movieClip.getCurrentSequenceIndex());
-            if (text == "hero_armadila")
+            string sequenceName = movieClip.sequenceIndexToName(movieClip.getCurrentSequenceIndex());
+            if (sequenceName == "hero_armadila")
             {
                 mArmadilGAFMovieClip.settings.wrapMode = GAFWrapMode.Loop;
                 mArmadilGAFMovieClip.setSequence("armadila_idle", true);
@@ -323,29 +323,29 @@ public class Screen47Manager : ScreenBaseScript
         };
         mMonkeySleepMovieClip.on_stop_play += delegate(IGAFMovieClip movieClip)
         {
-            string text2 = movieClip.sequenceIndexToName(movieClip.getCurrentSequenceIndex());
-            if (text2 == "sleep_feather")
+            string sequenceName = movieClip.sequenceIndexToName(movieClip.getCurrentSequenceIndex());
+            if (sequenceName == "sleep_feather")
             {
                 Singleton<ItemsManager>.Instance.RemoveItem(ItemsManager.GAME_ITEMS.S47_Feather);
                 Singleton<ItemsManager>.Instance.AddItem(ItemsManager.GAME_ITEMS.S47_Paper);
                 SendGameFlowEventWithCheck(AnalyticsUtils.FLOW__SCREEN47__MONKEY_GAME_GOT_PAPER, 0L);
                 SetState(Screen47Manager.SCREEN_STATE.MonkeyGame);
             }
-            else if (text2 == "sleep_paper")
+            else if (sequenceName == "sleep_paper")
             {
                 Singleton<ItemsManager>.Instance.RemoveItem(ItemsManager.GAME_ITEMS.S47_Paper);
                 SetState(Screen47Manager.SCREEN_STATE.MonkeyGame);
             }
-            else if (text2 == "sleep1")
+            else if (sequenceName == "sleep1")
             {
                 SetState(Screen47Manager.SCREEN_STATE.MonkeyGame);
             }
-            else if (text2 == "sleep_present")
+            else if (sequenceName == "sleep_present")
             {
                 Singleton<ItemsManager>.Instance.RemoveItem(ItemsManager.GAME_ITEMS.S47_Present);
                 SetState(Screen47Manager.SCREEN_STATE.MonkeyGame);
             }
-            else if (text2 == "sleep_balloon")
+            else if (sequenceName == "sleep_balloon")
             {
                 Singleton<ItemsManager>.Instance.RemoveItem(ItemsManager.GAME_ITEMS.S47_BallonDog);
                 SetState(Screen47Manager.SCREEN_STATE.MonkeyGame);
@@ -353,29 +353,29 @@ public class Screen47Manager : ScreenBaseScript
         };
         mMonkeyMadMovieClip.on_stop_play += delegate(IGAFMovieClip movieClip)
         {
-            string text2 = movieClip.sequenceIndexToName(movieClip.getCurrentSequenceIndex());
-            if (text2 == "mad1")
+            string sequenceName = movieClip.sequenceIndexToName(movieClip.getCurrentSequenceIndex());
+            if (sequenceName == "mad1")
             {
                 SetState(Screen47Manager.SCREEN_STATE.MonkeyGame);
             }
-            else if (text2 == "mad_balloon")
+            else if (sequenceName == "mad_balloon")
             {
                 Singleton<ItemsManager>.Instance.RemoveItem(ItemsManager.GAME_ITEMS.S47_BallonDog);
                 SetState(Screen47Manager.SCREEN_STATE.MonkeyGame);
             }
-            else if (text2 == "mad_present")
+            else if (sequenceName == "mad_present")
             {
                 Singleton<ItemsManager>.Instance.RemoveItem(ItemsManager.GAME_ITEMS.S47_Present);
                 Singleton<ItemsManager>.Instance.AddItem(ItemsManager.GAME_ITEMS.S47_Feather);
                 SendGameFlowEventWithCheck(AnalyticsUtils.FLOW__SCREEN47__MONKEY_GAME_GOT_FEATHER, 0L);
                 SetState(Screen47Manager.SCREEN_STATE.MonkeyGame);
             }
-            else if (text2 == "mad_feather")
+            else if (sequenceName == "mad_feather")
             {
                 Singleton<ItemsManager>.Instance.RemoveItem(ItemsManager.GAME_ITEMS.S47_Feather);
                 SetState(Screen47Manager.SCREEN_STATE.MonkeyGame);
             }
-            else if (text2 == "mad_paper")
+            else if (sequenceName == "mad_paper")
             {
                 Singleton<ItemsManager>.Instance.RemoveItem(ItemsManager.GAME_ITEMS.S47_Paper);
                 SetState(Screen47Manager.SCREEN_STATE.MonkeyGame);
@@ -383,8 +383,8 @@ public class Screen47Manager : ScreenBaseScript
         };
         mMonkeyBananaMovieClip.on_stop_play += delegate(IGAFMovieClip movieClip)
         {
-            string text2 = movieClip.sequenceIndexToName(movieClip.getCurrentSequenceIndex());
-            if (text2 == "banana_bird")
+            string sequenceName = movieClip.sequenceIndexToName(movieClip.getCurrentSequenceIndex());
+            if (sequenceName == "banana_bird")
             {
                 Singleton<ItemsManager>.Instance.RemoveItem(ItemsManager.GAME_ITEMS.S47_PaperBird);
                 Singleton<ItemsManager>.Instance.AddItem(ItemsManager.GAME_ITEMS.S47_Banana);
@@ -392,65 +392,65 @@ public class Screen47Manager : ScreenBaseScript
                 Singleton<GameManager>.Instance.screen47State.wonMonkeyGame = true;
                 SetState(Screen47Manager.SCREEN_STATE.BackFromMonkeyGame);
             }
-            else if (text2 == "banana_balloon")
+            else if (sequenceName == "banana_balloon")
             {
                 Singleton<ItemsManager>.Instance.RemoveItem(ItemsManager.GAME_ITEMS.S47_BallonDog);
                 SetState(Screen47Manager.SCREEN_STATE.MonkeyGame);
             }
-            else if (text2 == "banana_present")
+            else if (sequenceName == "banana_present")
             {
                 Singleton<ItemsManager>.Instance.RemoveItem(ItemsManager.GAME_ITEMS.S47_Present);
                 SetState(Screen47Manager.SCREEN_STATE.MonkeyGame);
             }
-            else if (text2 == "banana_feather")
+            else if (sequenceName == "banana_feather")
             {
                 Singleton<ItemsManager>.Instance.RemoveItem(ItemsManager.GAME_ITEMS.S47_Feather);
                 SetState(Screen47Manager.SCREEN_STATE.MonkeyGame);
             }
-            else if (text2 == "banana_paper")
+            else if (sequenceName == "banana_paper")
             {
                 Singleton<ItemsManager>.Instance.RemoveItem(ItemsManager.GAME_ITEMS.S47_Paper);
                 SetState(Screen47Manager.SCREEN_STATE.MonkeyGame);
             }
-            else if (text2 == "banana1")
+            else if (sequenceName == "banana1")
             {
                 SetState(Screen47Manager.SCREEN_STATE.MonkeyGame);
             }
         };
         mMonkeyBaloonMovieClip.on_stop_play += delegate(IGAFMovieClip movieClip)
         {
-            string text = movieClip.sequenceIndexToName(movieClip.getCurrentSequenceIndex());
-            if (text == "balloon_balloon")
+            string sequenceName = movieClip.sequenceIndexToName(movieClip.getCurrentSequenceIndex());
+            if (sequenceName == "balloon_balloon")
             {
                 Singleton<GameManager>.Instance.screen47State.monkeyBalloonHasBalloon = true;
                 Singleton<ItemsManager>.Instance.RemoveItem(ItemsManager.GAME_ITEMS.S47_BallonDog);
                 SetState(Screen47Manager.SCREEN_STATE.MonkeyGame);
             }
-            else if (text == "balloon_present")
+            else if (sequenceName == "balloon_present")
             {
                 Singleton<ItemsManager>.Instance.RemoveItem(ItemsManager.GAME_ITEMS.S47_Present);
                 SetState(Screen47Manager.SCREEN_STATE.MonkeyGame);
             }
-            else if (text == "balloon_feather")
+            else if (sequenceName == "balloon_feather")
             {
                 Singleton<ItemsManager>.Instance.RemoveItem(ItemsManager.GAME_ITEMS.S47_Feather);
                 SetState(Screen47Manager.SCREEN_STATE.MonkeyGame);
             }
-            else if (text == "balloon_paper")
+            else if (sequenceName == "balloon_paper")
             {
                 Singleton<ItemsManager>.Instance.RemoveItem(ItemsManager.GAME_ITEMS.S47_Paper);
                 Singleton<ItemsManager>.Instance.AddItem(ItemsManager.GAME_ITEMS.S47_PaperBird);
                 SendGameFlowEventWithCheck(AnalyticsUtils.FLOW__SCREEN47__MONKEY_GAME_GOT_PAPER_DOG, 0L);
                 SetState(Screen47Manager.SCREEN_STATE.MonkeyGame);
             }
-            else if (text == "balloon1_short")
+            else if (sequenceName == "balloon1_short")
             {
                 Singleton<GameManager>.Instance.screen47State.monkeyBalloonHasBalloon = false;
                 Singleton<ItemsManager>.Instance.AddItem(ItemsManager.GAME_ITEMS.S47_BallonDog);
                 SendGameFlowEventWithCheck(AnalyticsUtils.FLOW__SCREEN47__MONKEY_GAME_GOT_BALLOON, 0L);
                 SetState(Screen47Manager.SCREEN_STATE.MonkeyGame);
             }
-            else if (text == "balloon1")
+            else if (sequenceName == "balloon1")
             {
                 Singleton<ItemsManager>.Instance.AddItem(ItemsManager.GAME_ITEMS.S47_BallonDog);
                 SetState(Screen47Manager.SCREEN_STATE.MonkeyGame);
@@ -458,30 +458,30 @@ public class Screen47Manager : ScreenBaseScript
         };
         mMonkeyCryMovieClip.on_stop_play += delegate(IGAFMovieClip movieClip)
         {
-            string text2 = movieClip.sequenceIndexToName(movieClip.getCurrentSequenceIndex());
-            if (text2 == "cry_balloon")
+            string sequenceName = movieClip.sequenceIndexToName(movieClip.getCurrentSequenceIndex());
+            if (sequenceName == "cry_balloon")
             {
                 Singleton<ItemsManager>.Instance.RemoveItem(ItemsManager.GAME_ITEMS.S47_BallonDog);
                 Singleton<ItemsManager>.Instance.AddItem(ItemsManager.GAME_ITEMS.S47_Present);
                 SendGameFlowEventWithCheck(AnalyticsUtils.FLOW__SCREEN47__MONKEY_GAME_GOT_PRESENT, 0L);
                 SetState(Screen47Manager.SCREEN_STATE.MonkeyGame);
             }
-            else if (text2 == "cry_present")
+            else if (sequenceName == "cry_present")
             {
                 Singleton<ItemsManager>.Instance.RemoveItem(ItemsManager.GAME_ITEMS.S47_Present);
                 SetState(Screen47Manager.SCREEN_STATE.MonkeyGame);
             }
-            else if (text2 == "cry_feather")
+            else if (sequenceName == "cry_feather")
             {
                 Singleton<ItemsManager>.Instance.RemoveItem(ItemsManager.GAME_ITEMS.S47_Feather);
                 SetState(Screen47Manager.SCREEN_STATE.MonkeyGame);
             }
-            else if (text2 == "cry_paper")
+            else if (sequenceName == "cry_paper")
             {
                 Singleton<ItemsManager>.Instance.RemoveItem(ItemsManager.GAME_ITEMS.S47_Paper);
                 SetState(Screen47Manager.SCREEN_STATE.MonkeyGame);
             }
-            else if (text2 == "cry1")
+            else if (sequenceName == "cry1")
             {
                 SetState(Screen47Manager.SCREEN_STATE.MonkeyGame);
             }
@@ -955,7 +955,7 @@ public class Screen47Manager : ScreenBaseScript
 
     private void SetMonkeyGameLayers(int clipIndex)
     {
-        int[][] array = new int[5][]
+        int[][] monkeyLayers = new int[5][]
         {
             new int[5] { 18, 17, 16, 15, 14 },
             new int[5] { 14, 18, 17, 16, 15 },
@@ -963,19 +963,19 @@ public class Screen47Manager : ScreenBaseScript
             new int[5] { 14, 15, 16, 18, 17 },
             new int[5] { 14, 15, 16, 17, 18 }
         };
-        mMonkeySleepMovieClip.settings.spriteLayerValue = array[clipIndex][0];
+        mMonkeySleepMovieClip.settings.spriteLayerValue = monkeyLayers[clipIndex][0];
         mMonkeySleepMovieClip.gameObject.SetActive(value: false);
         mMonkeySleepMovieClip.gameObject.SetActive(value: true);
-        mMonkeyMadMovieClip.settings.spriteLayerValue = array[clipIndex][1];
+        mMonkeyMadMovieClip.settings.spriteLayerValue = monkeyLayers[clipIndex][1];
         mMonkeyMadMovieClip.gameObject.SetActive(value: false);
         mMonkeyMadMovieClip.gameObject.SetActive(value: true);
-        mMonkeyBananaMovieClip.settings.spriteLayerValue = array[clipIndex][2];
+        mMonkeyBananaMovieClip.settings.spriteLayerValue = monkeyLayers[clipIndex][2];
         mMonkeyBananaMovieClip.gameObject.SetActive(value: false);
         mMonkeyBananaMovieClip.gameObject.SetActive(value: true);
-        mMonkeyBaloonMovieClip.settings.spriteLayerValue = array[clipIndex][3];
+        mMonkeyBaloonMovieClip.settings.spriteLayerValue = monkeyLayers[clipIndex][3];
         mMonkeyBaloonMovieClip.gameObject.SetActive(value: false);
         mMonkeyBaloonMovieClip.gameObject.SetActive(value: true);
-        mMonkeyCryMovieClip.settings.spriteLayerValue = array[clipIndex][4];
+        mMonkeyCryMovieClip.settings.spriteLayerValue = monkeyLayers[clipIndex][4];
         mMonkeyCryMovieClip.gameObject.SetActive(value: false);
         mMonkeyCryMovieClip.gameObject.SetActive(value: true);
     }
@@ -1068,40 +1068,40 @@ public class Screen47Manager : ScreenBaseScript
 
     private List<int> GetLastLevelAnimalList(List<int> animalList)
     {
-        List<int> list = new List<int>();
+        List<int> animals = new List<int>();
         for (int i = 0; i < animalList.Count; i++)
         {
-            list.Add(animalList[i]);
+            animals.Add(animalList[i]);
         }
-        int num = UnityEngine.Random.Range(0, animalList.Count);
+        int swapIndex = UnityEngine.Random.Range(0, animalList.Count);
         int index;
         do
         {
             index = UnityEngine.Random.Range(0, animalList.Count);
         }
-        while (index == num);
-        int value = list[num];
-        list[num] = list[index];
-        list[index] = value;
-        return list;
+        while (index == swapIndex);
+        int value = animals[swapIndex];
+        animals[swapIndex] = animals[index];
+        animals[index] = value;
+        return animals;
     }
 
     private List<int> GetRandomAnimalsFromArray(int numberOfAnimals)
     {
-        List<int> list = new List<int>();
-        List<int> list2 = new List<int>();
+        List<int> animals = new List<int>();
+        List<int> availableAnimals = new List<int>();
         for (int i = 0; i < mGameAnimalsGAFFMovieClip.Length; i++)
         {
-            list2.Add(i);
+            availableAnimals.Add(i);
         }
         for (int j = 0; j < numberOfAnimals; j++)
         {
-            int index = UnityEngine.Random.Range(0, list2.Count);
-            int item = list2[index];
-            list2.RemoveAt(index);
-            list.Add(item);
+            int index = UnityEngine.Random.Range(0, availableAnimals.Count);
+            int item = availableAnimals[index];
+            availableAnimals.RemoveAt(index);
+            animals.Add(item);
         }
-        return list;
+        return animals;
     }
 
     private void OnGameTimerExpiered()
@@ -1260,7 +1260,6 @@ public class Screen47Manager : ScreenBaseScript
 
     public override int GetPicHintIndex(bool activated)
     {
-        int result = 0;
-        return result;
+        return 0;
     }
 }
