@@ -25,8 +25,7 @@ public class NeedPermissionCanvasScript : MonoBehaviour
 		}
 
 		// select the correct data based on the language code
-		string temp = currentLang;
-		switch (temp)
+		switch (currentLang)
 		{
 			case "English":
 			{

@@ -99,8 +99,7 @@ public class ScreensManager : Singleton<ScreensManager>
 
         Singleton<GameManager>.Instance.Initialize();
 
-        AnalyticsUtils analytics = Singleton<AnalyticsUtils>.Instance;
-        analytics.Initialize();
+        Singleton<AnalyticsUtils>.Instance.Initialize();
 
         PlayGamesPlatform.Activate();
         if (Singleton<GameManager>.Instance.playerData.general.autoSigninGoogle)
@@ -945,12 +944,12 @@ public class ScreensManager : Singleton<ScreensManager>
     if (picHindex >= HintsManager.PIC_HINT_SELF_HANDLED_BASE_ID)
     {
       mCurrentScreenScript.HandleSelfPicHint(picHindex);
-      Singleton<AnalyticsUtils>.Instance.SendPicHIntActivated(mCurrentScreenScript.name, (int)picHindex);
+      Singleton<AnalyticsUtils>.Instance.SendPicHIntActivated(mCurrentScreenScript.name, picHindex);
     }
     else if (picHindex != 0)
     {
       mGameMenuCanvasScript.ShowPicHint(mCurrentScreenScript.name, picHindex);
-      Singleton<AnalyticsUtils>.Instance.SendPicHIntActivated(mCurrentScreenScript.name, (int)picHindex);
+      Singleton<AnalyticsUtils>.Instance.SendPicHIntActivated(mCurrentScreenScript.name, picHindex);
     }
   }
 

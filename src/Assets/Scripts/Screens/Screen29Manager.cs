@@ -53,17 +53,17 @@ public class Screen29Manager : ScreenBaseScript
         mHeroGAFMovieClip = GameObject.Find("hero29a_baked").GetComponent<GAFBakedMovieClip>();
         mTreeGAFMovieClip = GameObject.Find("tree29_baked").GetComponent<GAFBakedMovieClip>();
         mHeroGAFMovieClip.on_stop_play += delegate (IGAFMovieClip movieClip) {
-            string sNextSequence = ((IGAFBaseClip)movieClip).sequenceIndexToName(((IGAFBaseClip)movieClip).getCurrentSequenceIndex());
+            string sequenceName = movieClip.sequenceIndexToName(movieClip.getCurrentSequenceIndex());
 
-            if (sNextSequence == "enter_R")
+            if (sequenceName == "enter_R")
             {
                 SetState(SCREEN_STATE.WaitRight);
             }
-            else if (sNextSequence == "enter_L")
+            else if (sequenceName == "enter_L")
             {
                 SetState(SCREEN_STATE.WaitLeft);
             }
-            else if (sNextSequence == "win")
+            else if (sequenceName == "win")
             {
                 Singleton<ItemsManager>.Instance.AddItem(ItemsManager.GAME_ITEMS.S29_Owl);
                 SendGameFlowEventWithCheck(AnalyticsUtils.FLOW__SCREEN29__GOT_OWL);
@@ -73,25 +73,25 @@ public class Screen29Manager : ScreenBaseScript
 
                 SetState(SCREEN_STATE.WaitRight);
             }
-            else if (sNextSequence == "idle_L_to_idle_tree")
+            else if (sequenceName == "idle_L_to_idle_tree")
             { // end go to tree motion
                 SetState(SCREEN_STATE.WaitRight);
             }
-            else if (sNextSequence == "game_start")
+            else if (sequenceName == "game_start")
             {
                 // launch the game
                 SetState(SCREEN_STATE.PlayGame);
             }
-            else if (sNextSequence == "close")
+            else if (sequenceName == "close")
             {
                 SetState(SCREEN_STATE.WaitRight);
             } 
-			else if (sNextSequence == "idle_tree_to_outR" || sNextSequence == "idle_L_to_outR")
+			else if (sequenceName == "idle_tree_to_outR" || sequenceName == "idle_L_to_outR")
 			{ // end go out right motion
                 Singleton<GameManager>.Instance.screen28State.EnterFrom = GameManager.Screen28State.EnterFromEnum.Left;
                 SendScreenFinishedEvent(false, 29);
             }
-			else if (sNextSequence == "idle_tree_to_outL" || sNextSequence == "idle_L_to_outL")
+			else if (sequenceName == "idle_tree_to_outL" || sequenceName == "idle_L_to_outL")
 			{ // end go out left motion
                 Singleton<GameManager>.Instance.screen30State.EnterFrom = GameManager.Screen30State.EnterFromEnum.Right;
                 SendScreenFinishedEvent(false);

@@ -41,8 +41,7 @@ public class Screen35Manager : ScreenBaseScript
         mTVGameButtons = new GameObject[NUMBER_OF_TVS_IN_GAME];
         for (int i = 0; i < NUMBER_OF_TVS_IN_GAME; i++)
         {
-            GameObject lIKGObject = GameObject.Find("TV" + (i + 1) + "Pic");
-            mTVGameScripts[i] = lIKGObject.GetComponent<Screen35TVScript>();
+            mTVGameScripts[i] = GameObject.Find("TV" + (i + 1) + "Pic").GetComponent<Screen35TVScript>();
             mTVGameScripts[i].CloseTV();
             mTVGameButtons[i] = GameObject.Find("DT_ns35_TV" + (i + 1) + "Image");
             mTVGameButtons[i].SetActive(false);

@@ -98,7 +98,7 @@ public class Screen39Manager : ScreenBaseScript
 
         mEyesGAFMovieClip.on_stop_play += (GAFInternal.Core.IGAFMovieClip movieClip) =>
         {
-            string sequenceName = ((GAF.Core.GAFBakedMovieClip)movieClip).sequenceIndexToName(((GAF.Core.GAFBakedMovieClip)movieClip).getCurrentSequenceIndex());
+            string sequenceName = movieClip.sequenceIndexToName(movieClip.getCurrentSequenceIndex());
             if (sequenceName == "eye_in")
             {
                 SetState(SCREEN_STATE.EyeIdle);
@@ -112,7 +112,7 @@ public class Screen39Manager : ScreenBaseScript
 
         mHeroGAFMovieClip.on_stop_play += (GAFInternal.Core.IGAFMovieClip movieClip) =>
         {
-            string sequenceName = ((GAF.Core.GAFBakedMovieClip)movieClip).sequenceIndexToName(((GAF.Core.GAFBakedMovieClip)movieClip).getCurrentSequenceIndex());
+            string sequenceName = movieClip.sequenceIndexToName(movieClip.getCurrentSequenceIndex());
             if (sequenceName == "out_idle1")
             {
                 SetState(SCREEN_STATE.IdleRight);

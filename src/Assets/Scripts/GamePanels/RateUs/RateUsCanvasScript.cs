@@ -134,8 +134,7 @@ public class RateUsCanvasScript : PopupBaseScript
         Singleton<GameManager>.Instance.playerData.rateUs.doNotShowAgain = true;
         Singleton<GameManager>.Instance.SaveData();
 
-        string url = AppConfigurationScript.RATE_US_ANDROID_URL;
-		Application.OpenURL(url);
+        Application.OpenURL(AppConfigurationScript.RATE_US_ANDROID_URL);
     }
 
     public void OnAskMeLaterButtonPressed()
