@@ -802,8 +802,8 @@ public class AudioManager : Singleton<AudioManager>
     public void PauseAllSounds()
     {
         PauseSound();
-        PauseSound1();
         PauseSound2();
+        PauseSound3();
     }
 
     public void ContinueAllSounds()
@@ -1013,7 +1013,7 @@ public class AudioManager : Singleton<AudioManager>
         }
     }
 
-    public void PauseSound1()
+    public void PauseSound2()
     {
         if (soundsAudioSource2.isPlaying)
         {
@@ -1022,7 +1022,7 @@ public class AudioManager : Singleton<AudioManager>
         }
     }
 
-    public void PauseSound2()
+    public void PauseSound3()
     {
         if (soundsAudioSource3.isPlaying)
         {

@@ -153,8 +153,8 @@ public class Screen2Manager : ScreenBaseScript
 
     public override void OnPrepareToCloseScreen()
     {
-        float lFrameTime = Time.time - Singleton<GameManager>.Instance.screenTimeCounter;
-        Singleton<AnalyticsUtils>.Instance.SendScreenTiming(gameObject.name, (long)lFrameTime);
+        float lScreenTime = Time.time - Singleton<GameManager>.Instance.screenTimeCounter;
+        Singleton<AnalyticsUtils>.Instance.SendScreenTiming(gameObject.name, (long)lScreenTime);
 
         base.OnPrepareToCloseScreen();
     }

@@ -759,7 +759,7 @@ public class Screen42Manager : ScreenBaseScript {
 		int numberOfHero = (mHero1CharacterState == CharacterStateEnum.RightSide ? 1 : 0)
 			+ (mHero2CharacterState == CharacterStateEnum.RightSide ? 1 : 0)
 				+ (mHero3CharacterState == CharacterStateEnum.RightSide ? 1 : 0);
-		int numberOfHeroOld = (mHero1CharacterState == CharacterStateEnum.LeftSide ? 1 : 0)
+		int numberOfHeroLeft = (mHero1CharacterState == CharacterStateEnum.LeftSide ? 1 : 0)
 			+ (mHero2CharacterState == CharacterStateEnum.LeftSide ? 1 : 0)
 				+ (mHero3CharacterState == CharacterStateEnum.LeftSide ? 1 : 0);
 		
@@ -767,13 +767,13 @@ public class Screen42Manager : ScreenBaseScript {
 			+ (mBoss2CharacterState == CharacterStateEnum.RightSide ? 1 : 0)
 				+ (mBoss3CharacterState == CharacterStateEnum.RightSide ? 1 : 0);
 
-		int numberOfBossOld = (mBoss1CharacterState == CharacterStateEnum.LeftSide ? 1 : 0)
+		int numberOfBossLeft = (mBoss1CharacterState == CharacterStateEnum.LeftSide ? 1 : 0)
 			+ (mBoss2CharacterState == CharacterStateEnum.LeftSide ? 1 : 0)
 				+ (mBoss3CharacterState == CharacterStateEnum.LeftSide ? 1 : 0);
 		
 		int gameTimeInSeconds =  (int)(Time.time - mGameStartTime);
 
-		if (numberOfHeroOld == 3 && numberOfBossOld == 3) {
+		if (numberOfHeroLeft == 3 && numberOfBossLeft == 3) {
 			Debug.Log("Won river game!");
 
 			Singleton<AnalyticsUtils>.Instance.SendRiverGameResult(true, gameTimeInSeconds);
@@ -826,7 +826,7 @@ public class Screen42Manager : ScreenBaseScript {
 			
 			mDuringLoseSequence = true;
 		}
-		else if(numberOfBossOld > numberOfHeroOld && numberOfHeroOld > 0) {
+		else if(numberOfBossLeft > numberOfHeroLeft && numberOfHeroLeft > 0) {
 			//Lost game
 			Debug.Log("Lost game left side!");
 
@@ -834,8 +834,8 @@ public class Screen42Manager : ScreenBaseScript {
 
 			Singleton<AudioManager>.Instance.PlaySound2 (AudioManager.Sound_rivergame_lose, false, 0.5f);
 
-			mLoseNumberOfHero = numberOfHeroOld;
-			mLoseNumberOfBoss = numberOfBossOld;
+			mLoseNumberOfHero = numberOfHeroLeft;
+			mLoseNumberOfBoss = numberOfBossLeft;
 			
 			ShowONGoingAnimation();
 			

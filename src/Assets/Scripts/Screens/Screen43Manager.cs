@@ -890,7 +890,7 @@ public class Screen43Manager : ScreenBaseScript
         {
             Debug.Log("Screen state from: " + mState + " to: " + newState);
 
-            SCREEN_STATE lastState = SCREEN_STATE.None;
+            SCREEN_STATE nextState = SCREEN_STATE.None;
 
             if (mState == SCREEN_STATE.CharactersAreMoving)
             {
@@ -955,7 +955,7 @@ public class Screen43Manager : ScreenBaseScript
                         BuyMoreContentCanvasScript mc = go.GetComponent<BuyMoreContentCanvasScript>();
                         mc.mChapter = BuyMoreContentCanvasScript.ChapterTypeEnum.Chapter3;
 
-                        lastState = SCREEN_STATE.WaitingForPayment;
+                        nextState = SCREEN_STATE.WaitingForPayment;
                     } else { 
                         HideOnGoingAnimation();
 
@@ -1010,7 +1010,7 @@ public class Screen43Manager : ScreenBaseScript
                     }
                     else if (mStateHeroScreenPosition == CHARACTER_POSITION_ENUM.Center)
                     {
-                        lastState = SCREEN_STATE.CharactersAreMoving;
+                        nextState = SCREEN_STATE.CharactersAreMoving;
                         mStatePendingHeroElephant = true;
 
                         mHeroGAFMovieClip.settings.wrapMode = GAFWrapMode.None;
@@ -1020,7 +1020,7 @@ public class Screen43Manager : ScreenBaseScript
                     }
                     else if (mStateHeroScreenPosition == CHARACTER_POSITION_ENUM.Left)
                     {
-                        lastState = SCREEN_STATE.CharactersAreMoving;
+                        nextState = SCREEN_STATE.CharactersAreMoving;
                         mStatePendingHeroElephant = true;
 
                         mHeroGAFMovieClip.settings.wrapMode = GAFWrapMode.None;
@@ -1046,7 +1046,7 @@ public class Screen43Manager : ScreenBaseScript
                     }
                     else
                     {
-                        lastState = SCREEN_STATE.CharactersAreMoving;
+                        nextState = SCREEN_STATE.CharactersAreMoving;
                         mStatePendingBirdElephant = true;
 
                         mBirdGAFMovieClip.settings.wrapMode = GAFWrapMode.None;
@@ -1091,7 +1091,7 @@ public class Screen43Manager : ScreenBaseScript
                     }
                     else if (mStateHeroScreenPosition == CHARACTER_POSITION_ENUM.Right)
                     {
-                        lastState = SCREEN_STATE.CharactersAreMoving;
+                        nextState = SCREEN_STATE.CharactersAreMoving;
                         mStatePendingHeroHorse = true;
 
                         mHeroGAFMovieClip.settings.wrapMode = GAFWrapMode.None;
@@ -1101,7 +1101,7 @@ public class Screen43Manager : ScreenBaseScript
                     }
                     else if (mStateHeroScreenPosition == CHARACTER_POSITION_ENUM.Left)
                     {
-                        lastState = SCREEN_STATE.CharactersAreMoving;
+                        nextState = SCREEN_STATE.CharactersAreMoving;
                         mStatePendingHeroHorse = true;
                         mHeroGAFMovieClip.settings.wrapMode = GAFWrapMode.None;
                         mHeroGAFMovieClip.setSequence("hero_idle3_to_idle2");
@@ -1155,7 +1155,7 @@ public class Screen43Manager : ScreenBaseScript
                     }
                     else
                     {
-                        lastState = SCREEN_STATE.CharactersAreMoving;
+                        nextState = SCREEN_STATE.CharactersAreMoving;
                         mStatePendingHeroLizard = true;
 
                         mHeroGAFMovieClip.settings.wrapMode = GAFWrapMode.None;
@@ -1181,7 +1181,7 @@ public class Screen43Manager : ScreenBaseScript
                     }
                     else
                     {
-                        lastState = SCREEN_STATE.CharactersAreMoving;
+                        nextState = SCREEN_STATE.CharactersAreMoving;
                         mStatePendingBirdLizard = true;
 
                         mBirdGAFMovieClip.settings.wrapMode = GAFWrapMode.None;
@@ -1204,7 +1204,7 @@ public class Screen43Manager : ScreenBaseScript
                     }
                     else if (mStateHeroScreenPosition == CHARACTER_POSITION_ENUM.Center)
                     {
-                        lastState = SCREEN_STATE.CharactersAreMoving;
+                        nextState = SCREEN_STATE.CharactersAreMoving;
                         mStatePendingTakeKey = true;
 
                         mHeroGAFMovieClip.settings.wrapMode = GAFWrapMode.None;
@@ -1214,7 +1214,7 @@ public class Screen43Manager : ScreenBaseScript
                     }
                     else
                     {
-                        lastState = SCREEN_STATE.CharactersAreMoving;
+                        nextState = SCREEN_STATE.CharactersAreMoving;
                         mStatePendingTakeKey = true;
 
                         mHeroGAFMovieClip.settings.wrapMode = GAFWrapMode.None;
@@ -1292,7 +1292,7 @@ public class Screen43Manager : ScreenBaseScript
                         mBattery.SetActive(false);
                     }else if (mStateHeroScreenPosition == CHARACTER_POSITION_ENUM.Center)
                     {
-                        lastState = SCREEN_STATE.CharactersAreMoving;
+                        nextState = SCREEN_STATE.CharactersAreMoving;
                         mStatePendingPickBattery = true;
 
                         mHeroGAFMovieClip.settings.wrapMode = GAFWrapMode.None;
@@ -1301,7 +1301,7 @@ public class Screen43Manager : ScreenBaseScript
                     }
                     else
                     {
-                        lastState = SCREEN_STATE.CharactersAreMoving;
+                        nextState = SCREEN_STATE.CharactersAreMoving;
                         mStatePendingPickBattery = true;
 
                         mHeroGAFMovieClip.settings.wrapMode = GAFWrapMode.None;
@@ -1316,9 +1316,9 @@ public class Screen43Manager : ScreenBaseScript
             CheckPicHintActivation();
             CheckBHintActivation();
 
-            if (lastState != SCREEN_STATE.None)
+            if (nextState != SCREEN_STATE.None)
             {
-                SetState(lastState);
+                SetState(nextState);
             }
         }
     }

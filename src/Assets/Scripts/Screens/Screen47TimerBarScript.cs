@@ -27,7 +27,7 @@ public class Screen47TimerBarScript : MonoBehaviour
     public void StartTimerCount(float countDownTime, Screen47Manager.GameTimerExpieredDelegate gameTimerExpieredDelegate)
     {
         mUpperBarImage.rectTransform.sizeDelta = new Vector2(mUpperBarFullWidth, mUpperBarImage.rectTransform.sizeDelta.y);
-        mTimerTweener = mUpperBarImage.rectTransform.DOSizeDelta(new Vector2(0, mUpperBarImage.rectTransform.sizeDelta.y), countDownTime).OnComplete(delegate { ConTimerCountdownComplete(gameTimerExpieredDelegate); });
+        mTimerTweener = mUpperBarImage.rectTransform.DOSizeDelta(new Vector2(0, mUpperBarImage.rectTransform.sizeDelta.y), countDownTime).OnComplete(delegate { OnTimerCountdownComplete(gameTimerExpieredDelegate); });
     }
 
     public void StopTimerCount()
@@ -35,7 +35,7 @@ public class Screen47TimerBarScript : MonoBehaviour
         mTimerTweener.Kill();
     }
 
-    void ConTimerCountdownComplete(Screen47Manager.GameTimerExpieredDelegate gameTimerExpieredDelegate)
+    void OnTimerCountdownComplete(Screen47Manager.GameTimerExpieredDelegate gameTimerExpieredDelegate)
     {
         gameTimerExpieredDelegate();
     }

@@ -216,14 +216,14 @@ public class ScreenBaseScript : MonoBehaviour
             {
                 for (int i = 0; i < hintsDataCount; i++)
                 {
-                    HintDataVO handData = hintsData[i] as HintDataVO;
+                    HintDataVO hintData = hintsData[i] as HintDataVO;
 
-                    if (handData.state == HintDataVO.STATE.NoActive && handData.screenState == mCurrentStateName)
+                    if (hintData.state == HintDataVO.STATE.NoActive && hintData.screenState == mCurrentStateName)
                     {
-                        handData.timeCounter = Time.time;
-                        Debug.Log("Hint is waiting for activation. Screen state: " + mCurrentStateName + " currentTime: " + handData.timeCounter + ", for object: " + handData.obj);
-                        handData.state = HintDataVO.STATE.WaitingForActivation;
-                        mActiveHint = handData;
+                        hintData.timeCounter = Time.time;
+                        Debug.Log("Hint is waiting for activation. Screen state: " + mCurrentStateName + " currentTime: " + hintData.timeCounter + ", for object: " + hintData.obj);
+                        hintData.state = HintDataVO.STATE.WaitingForActivation;
+                        mActiveHint = hintData;
                         StartCoroutine(HintsMonitor());
                         break;
                     }
