@@ -295,7 +295,7 @@ public static class GameHost
 	{
 		Add(canvas, "DT_41TargetText", typeof(Text));
 		GameObject board = Add(canvas, "DT_41Cubes");
-		for (int i = 1; i <= 16; i++)
+		for (int i = 1; i <= Screen41Manager.GRID_SIZE * Screen41Manager.GRID_SIZE; i++)
 		{
 			GameObject cube = Add(board, "NumbersGameCube" + i, typeof(Image), typeof(NumbersGameCubeScript));
 			Add(cube, "NumberGameText", typeof(Text));

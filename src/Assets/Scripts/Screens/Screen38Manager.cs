@@ -765,7 +765,7 @@ public class Screen38Manager : ScreenBaseScript
 
 		yield return new WaitForSeconds(0.5f);
 
-		for (int i = 2; i < 8; i++)
+		for (int i = 2; i < NUMBER_OF_TVS_IN_GAME; i++)
 		{
 			tvSprite = mTVGameSprites[currentGameSqeuence[i] - 1];
 			mTVGameScripts[i].OpenTV();

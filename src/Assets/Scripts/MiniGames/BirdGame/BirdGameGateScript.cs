@@ -68,7 +68,7 @@ public class BirdGameGateScript : MonoBehaviour {
             float position;
             if (currGateState == GateStateEnum.Opening)
             {
-                position = (float)Easing.CubicEaseOut(1f - mGateMoveTime,
+                position = (float)Easing.CubicEaseOut(GATE_MOVE_TIME - mGateMoveTime,
                      mBigGate ? GATE_CLOSE_Y_BIG : GATE_CLOSE_Y_REGULAR,
                      (mBigGate ? GATE_OPEN_Y_BIG : GATE_OPEN_Y_REGULAR) - (mBigGate ? GATE_CLOSE_Y_BIG : GATE_CLOSE_Y_REGULAR),
                      GATE_MOVE_TIME);
@@ -80,7 +80,7 @@ public class BirdGameGateScript : MonoBehaviour {
                      (mBigGate ? GATE_OPEN_Y_BIG : GATE_OPEN_Y_REGULAR) - (mBigGate ? GATE_CLOSE_Y_BIG : GATE_CLOSE_Y_REGULAR),
                      GATE_MOVE_TIME);
             }
-            Debug.Log("Time: " + (1f - mGateMoveTime) + ", value: " + position);
+            Debug.Log("Time: " + (GATE_MOVE_TIME - mGateMoveTime) + ", value: " + position);
             mGateUp.transform.localPosition = new Vector2(mGateUp.transform.localPosition.x, position);
             mGateDown.transform.localPosition = new Vector2(mGateUp.transform.localPosition.x, -position);
         }
